@@ -1,0 +1,294 @@
+using System;
+using Microsoft.Win32;
+
+namespace PRIDARO.NX.Management.Tools.Registry
+{
+	/// <summary>
+	/// Reads and writes the single sign-on server settings kept under one subkey per install name
+	/// below the SSOServer path.
+	/// </summary>
+	public class SsoServerRegistry
+	{
+		///--------------------------------------------
+		/// 定数値
+		///--------------------------------------------
+		// スーパーストリームSSOServer側レジストリパス
+		private const string SUBKEY_QUALEVEX_SSO = @"SOFTWARE\QualeVex\SSOServer\";
+
+		private const string SUBKEY_PRODUCT = "Product";
+		private const string REG_SZ_INSTALL_PATH = "InstallPath";
+		private const string REG_SZ_REMOTING_PORT = "RemotingPort";
+
+		// QualeVexサーバインストール時にレジストリ登録された値を取得するキー
+		private const string REG_SZ_SERVER_URL = "Url";
+		private const string REG_DWORD_INSTALL_PRODUCT = "InstallProduct";
+		private const string REG_DWORD_VIRTUAL_NAME = "VirtualName";
+		private const string REG_DWORD_SITE_ENTRY_NAME = "SiteEntryName";
+		private const string REG_DWORD_ENTRY_ID = "EntryID";
+		private const string REG_DWORD_QUALEVEX_NX_VER = "QualeVexNXVer";
+
+		// レジストリパス
+		private const string SUBKEY_SQL_SERVER = @"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\";
+
+		// サービス配下のレジストリパス
+		private const string SUBKEY_EXECUTE_WINDOWS_SERVICE = @"SYSTEM\CurrentControlSet\Services\";
+
+		// レジストリキー
+		private const string IMAGE_PATH = "ImagePath";
+
+		///--------------------------------------------
+		/// クラスメソッド
+		///--------------------------------------------
+		private RegistryKey installKey;
+
+		// 製品名
+		private string installName = "";
+
+		// QualeVexサーバのURL
+		private string serverUrl = "";
+
+		// 仮想ディレクトリ名
+		private string virtualName = "";
+
+		// サイト項目名
+		private string siteEntryName = "";
+
+		// エントリID
+		private string entryID = "";
+
+		// QualeVexNXのバージョン
+		private string qualevexNXVer = "";
+
+		/// <summary>
+		/// コンストラクタ
+		/// </summary>
+		public SsoServerRegistry(string installName)
+		{
+			// Opens the key for writing, creating it if it does not exist yet.
+			this.Initialize(installName, false);
+		}
+
+		public SsoServerRegistry(string installName, bool readOnly)
+		{
+			this.Initialize(installName, readOnly);
+		}
+
+		/// <summary>
+		/// 初期化
+		/// </summary>
+		/// <param name="installName"></param>
+		private void Initialize(string installName, bool readOnly)
+		{
+			this.installName = installName;
+
+			if (readOnly)
+			{
+				// Returns null when the install name has no key, and GetRegistry below then
+				// throws, so read-only use needs an existing installation.
+				installKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(SUBKEY_QUALEVEX_SSO + installName);
+			}
+			else
+			{
+				// Opens an existing key writable or creates an empty one; missing values keep
+				// their empty defaults.
+				installKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(SUBKEY_QUALEVEX_SSO + installName);
+			}
+			// Loads the stored values at once so the properties start from what is in the
+			// registry.
+			this.GetRegistry();
+		}
+
+		/// <summary>
+		/// レジストリのサブキーを削除する。
+		/// installNameで指定したサブキーを削除する。
+		/// </summary>
+		public void DeleteSubKey()
+		{
+			// Removes the install key with all subkeys and throws if it does not exist.
+			Microsoft.Win32.Registry.LocalMachine.CreateSubKey(SUBKEY_QUALEVEX_SSO).DeleteSubKeyTree(installName);
+		}
+
+		/// <summary>
+		/// レジストリを閉じる
+		/// </summary>
+		public void Close()
+		{
+			installKey.Close();
+		}
+
+		/// <summary>
+		/// レジストリに値を設定する
+		/// </summary>
+		public void SetRegistry()
+		{
+			// All five values are written as strings even where the constant names suggest DWORD;
+			// GetRegistry casts them back to string, so changing the stored type would break
+			// reading.
+			installKey.SetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_SZ_SERVER_URL, serverUrl);
+			installKey.SetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_DWORD_VIRTUAL_NAME, virtualName);
+			installKey.SetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_DWORD_SITE_ENTRY_NAME, siteEntryName);
+			installKey.SetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_DWORD_ENTRY_ID, entryID);
+			installKey.SetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_DWORD_QUALEVEX_NX_VER, qualevexNXVer);
+			//RegistryKey.Flushメソッドは、対象のレジストリキーに対して行われた変更を、その変更を開始したプロセスからの操作によって、即時ディスク (レジストリ) に書き込む
+			//Closeメソッドに比べて、親キーや子キーのFlushメソッドが呼び出されることはないため、flushメソッドの実行速度が高速化することが期待される
+			installKey.Flush();
+		}
+
+		/// <summary>
+		/// レジストリから値を取得する
+		/// レジストリをキーに、値を取得する
+		/// </summary>
+		public void GetRegistry()
+		{
+			// A missing value leaves the field unchanged; a value that is not a string makes the
+			// cast throw.
+			object objServerUrl = installKey.GetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_SZ_SERVER_URL);
+			if (objServerUrl != null)
+			{
+				serverUrl = (string)objServerUrl;
+			}
+
+			object objVirtualName = installKey.GetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_DWORD_VIRTUAL_NAME);
+			if (objVirtualName != null)
+			{
+				virtualName = (string)objVirtualName;
+			}
+
+			object objSiteEntryName = installKey.GetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_DWORD_SITE_ENTRY_NAME);
+			if (objSiteEntryName != null)
+			{
+				siteEntryName = (string)objSiteEntryName;
+			}
+
+			object objEntryID = installKey.GetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_DWORD_ENTRY_ID);
+			if (objEntryID != null)
+			{
+				entryID = (string)objEntryID;
+			}
+
+			object objQualevexNXVer = installKey.GetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_DWORD_QUALEVEX_NX_VER);
+			if (objQualevexNXVer != null)
+			{
+				qualevexNXVer = (string)objQualevexNXVer;
+			}
+		}
+
+		/// <summary>
+		/// QualeVexのURL
+		/// </summary>
+		public string ServerUrl
+		{
+			get { return serverUrl; }
+			set { serverUrl = value; }
+		}
+
+		/// <summary>
+		/// 仮想ディレクトリ名
+		/// </summary>
+		public string VirtualName
+		{
+			get { return virtualName; }
+			set { virtualName = value; }
+		}
+
+		/// <summary>
+		/// サイト項目名
+		/// </summary>
+		public string SiteEntryName
+		{
+			get { return siteEntryName; }
+			set { siteEntryName = value; }
+		}
+
+		/// <summary>
+		/// エントリID
+		/// </summary>
+		public string EntryID
+		{
+			get { return entryID; }
+			set { entryID = value; }
+		}
+
+		/// <summary>
+		/// QualeVexNXのバージョン
+		/// </summary>
+		public string QualeVexNXVer
+		{
+			get { return qualevexNXVer; }
+			set { qualevexNXVer = value; }
+		}
+
+		/// <summary>
+		/// レジストリに登録されているSPの名前を取得する
+		/// </summary>
+		/// <returns></returns>
+		public static string[] GetQualeVexKeys()
+		{
+			RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(SUBKEY_QUALEVEX_SSO);
+
+			// レジストリが存在しない場合
+			if (regKey == null)
+			{
+				// Null means no SSO server is registered; callers must tell this apart from an
+				// empty array.
+				return null;
+			}
+
+			String[] regSubKeyName = regKey.GetSubKeyNames();
+
+			return regSubKeyName;
+		}
+
+		/// <summary>
+		/// レジストリに登録されているSQLServerのインスタンス名を取得する
+		/// </summary>
+		/// <returns></returns>
+		public static string[] GetSqlServerKeys()
+		{
+			RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(SUBKEY_SQL_SERVER);
+
+			// レジストリが存在しない場合
+			if (regKey == null)
+			{
+				// Null when no SQL Server instance is registered on this machine.
+				return null;
+			}
+
+			String[] regSubKeyName = regKey.GetSubKeyNames();
+
+			return regSubKeyName;
+		}
+
+		/// <summary>
+		/// 各マネージャのインストール先を取得する
+		/// </summary>
+		/// <returns></returns>
+		public static string GetWinServicePath(string serviceName)
+		{
+			// Looks up the service's ImagePath, the command line the service manager starts.
+			string serviceKeyName = SUBKEY_EXECUTE_WINDOWS_SERVICE + serviceName;
+
+			RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(serviceKeyName);
+
+			if (regKey == null)
+			{
+				// Null when no service of this name is installed.
+				return null;
+			}
+
+			// Throws NullReferenceException if the service key exists but has no ImagePath.
+			string execPath = regKey.GetValue(IMAGE_PATH).ToString();
+			if (!string.IsNullOrEmpty(execPath))
+			{
+				if (execPath.StartsWith(@""""))
+				{
+					// Drops the first and last character, assuming a closing quote ends the
+					// string; e.g. "\"C:\\A\\b.exe\"" becomes C:\A\b.exe. If arguments follow the
+					// closing quote, the result still keeps them.
+					execPath = execPath.Substring(1, execPath.Length - 2);
+				}
+			}
+			return execPath;
+		}
+	}
+}
