@@ -39,6 +39,12 @@ namespace PRIDARO.NX.Framework.Utility
         /// コンストラクタです
         /// </summary>
         /// <param name="message">メッセージ</param>
+        public NXFrameworkException(string message) : base(message) { }
+
+        /// <summary>
+        /// コンストラクタです
+        /// </summary>
+        /// <param name="message">メッセージ</param>
         /// <param name="cause">内部例外</param>
         public NXFrameworkException(string message, Exception cause) : base(message, cause) { }
 
