@@ -4,7 +4,6 @@ using Microsoft.Win32;
 using System.ServiceProcess;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.Web.Administration;
-using QualeVex.NX.Framework.NXSecApi;
 using System.Security.Cryptography;
 
 namespace PRIDARO.NX.Management.Tools.Registry
