@@ -456,7 +456,7 @@ namespace PRIDARO.NX.Management.Tools.Configuration.Sections
             // file's providers, and edits stay in this list until SetConfiguration.
             IEnumerable<NamedClassAssemblyObject> listResult
                 = rootConfig.Common.PrintEngineProviders.PrintEngineProviders
-                                .Cast<FrameworkSection.PrintEngineProviderElement>()
+                                .Cast<PrintEngineProviderElement>()
                                 .Select(elm => new NamedClassAssemblyObject(elm.Name, elm.ClassName, elm.AssemblyName));
 
             this.AddRange(listResult);
@@ -471,7 +471,7 @@ namespace PRIDARO.NX.Management.Tools.Configuration.Sections
             rootConfig.Common.PrintEngineProviders.PrintEngineProviders.Clear();
             foreach (var elm in this)
             {
-                var newElm = new FrameworkSection.PrintEngineProviderElement();
+                var newElm = new PrintEngineProviderElement();
                 newElm.ClassName = elm.ClassName;
                 newElm.Name = elm.Name;
                 newElm.AssemblyName = elm.AssemblyName;
@@ -572,7 +572,7 @@ namespace PRIDARO.NX.Management.Tools.Configuration.Sections
             // Built as a snapshot, in the same way as the print engine providers.
             IEnumerable<NamedClassAssemblyObject> listResult
                 = rootConfig.Common.RouteSearchEngineProviders.RouteSearchEngineProviders
-                                .Cast<FrameworkSection.RouteSearchEngineProviderElement>()
+                                .Cast<RouteSearchEngineProviderElement>()
                                 .Select(elm => new NamedClassAssemblyObject(elm.Name, elm.ClassName, elm.AssemblyName));
 
             this.AddRange(listResult);
@@ -587,7 +587,7 @@ namespace PRIDARO.NX.Management.Tools.Configuration.Sections
             rootConfig.Common.RouteSearchEngineProviders.RouteSearchEngineProviders.Clear();
             foreach (var elm in this)
             {
-                var newElm = new FrameworkSection.RouteSearchEngineProviderElement();
+                var newElm = new RouteSearchEngineProviderElement();
                 newElm.ClassName = elm.ClassName;
                 newElm.Name = elm.Name;
                 newElm.AssemblyName = elm.AssemblyName;
