@@ -324,6 +324,7 @@ namespace PRIDARO.NX.Management.Tools.IO
 			{
 				// 日本語ファイル名のため
 				zip.AlternateEncoding = Encoding.GetEncoding("shift_jis");
+				zip.AlternateEncodingUsage = ZipOption.AsNecessary;
 				// 圧縮率
 				zip.CompressionLevel = Ionic.Zlib.CompressionLevel.BestCompression;
 				// ファイルの追加
@@ -369,15 +370,15 @@ namespace PRIDARO.NX.Management.Tools.IO
 				// An empty destination means extracting next to the zip file.
 				destinationDirName = Path.GetDirectoryName(zipFilePath);
 			}
-			using (ZipFile zip = ZipFile.Read(zipFilePath))
+			using (ZipFile zip = ZipFile.Read(zipFilePath, new ReadOptions { Encoding = Encoding.GetEncoding("shift_jis") }))
 			{
 				// 存在するファイル
 				zip.ExtractExistingFile = ExtractExistingFileAction.OverwriteSilently;
 				foreach (ZipEntry existZip in zip)
 				{
-					// Entry names use '/', so they are turned into Windows separators before
+					// Entry names use '/', so they are turned into this system's separators before
 					// building the target path.
-					string filePath = Path.Combine(destinationDirName, existZip.FileName.Replace("/", @"\"));
+					string filePath = Path.Combine(destinationDirName, existZip.FileName.Replace('/', Path.DirectorySeparatorChar));
 
 					// 解凍先ディレクトリの外を指すエントリは扱わない
 					if (!IsInsideDirectory(destinationDirName, filePath))
