@@ -45,8 +45,8 @@ namespace NX.Tests.Mail
 					}
 				}
 				catch (SocketException) { }
-				catch (ObjectDisposedException) { }
 				catch (IOException) { }
+				catch (InvalidOperationException) { }
 			}) { IsBackground = true }.Start();
 		}
 
