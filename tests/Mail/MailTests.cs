@@ -30,7 +30,7 @@ namespace NX.Tests.Mail
 		[Fact]
 		public void SendMail_TwoRecipients_ArriveWithSubjectBodyAndSender()
 		{
-			using (SimpleSmtpServer server = Configuration.Configure().WithAddress(IPAddress.Loopback).WithRandomPort().Build())
+			using (SimpleSmtpServer server = netDumbster.smtp.Configuration.Configure().WithAddress(IPAddress.Loopback).WithRandomPort().Build())
 			{
 				var client = new NXMailClient("127.0.0.1", server.Configuration.Port);
 				Assert.Equal(SendMailResult.Success, client.SendMail(Message, client.SMTPAuthentication, client.POPbeforeSMTPAuthentication));

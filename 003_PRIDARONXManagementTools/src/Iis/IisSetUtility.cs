@@ -369,7 +369,7 @@ namespace PRIDARO.NX.Management.Tools.Iis
         {
             using (ServerManager mgr = new ServerManager())
             {
-                Configuration config = mgr.GetApplicationHostConfiguration();
+                Microsoft.Web.Administration.Configuration config = mgr.GetApplicationHostConfiguration();
 
                 // ------ IISの設定 ------
                 var section = config.GetSection("system.webServer/security/requestFiltering", siteName + "/PresenLib");
@@ -391,7 +391,7 @@ namespace PRIDARO.NX.Management.Tools.Iis
             using (ServerManager mgr = new ServerManager())
             {
                 string virtualPath = siteName + "/" + virtualName;
-                Configuration config = mgr.GetApplicationHostConfiguration();
+                Microsoft.Web.Administration.Configuration config = mgr.GetApplicationHostConfiguration();
                 var locationPaths = config.GetLocationPaths();
 
                 foreach (string locacationPath in locationPaths)
