@@ -1001,7 +1001,9 @@ namespace PRIDARO.NX.Management.Tools.Iis
             Process proc = new Process();
             // installutil is taken from the runtime directory of the running CLR.
             proc.StartInfo.FileName = Path.Combine(System.Runtime.InteropServices.RuntimeEnvironment.GetRuntimeDirectory(), INSTALL_UTIL);
-            proc.StartInfo.Arguments = "\"" + path + "\"";
+            // Mono's installutil takes an argument starting with '/' for a switch, so the assembly is named from its folder.
+            proc.StartInfo.WorkingDirectory = Path.GetDirectoryName(path);
+            proc.StartInfo.Arguments = "\"" + Path.GetFileName(path) + "\"";
             proc.StartInfo.CreateNoWindow = true;
             proc.StartInfo.UseShellExecute = false;
 
@@ -1017,8 +1019,8 @@ namespace PRIDARO.NX.Management.Tools.Iis
 
             Process proc = new Process();
             proc.StartInfo.FileName = Path.Combine(System.Runtime.InteropServices.RuntimeEnvironment.GetRuntimeDirectory(), INSTALL_UTIL);
-            // The /u switch uninstalls the service at the path stored for it in the registry.
-            proc.StartInfo.Arguments = "\"" + path + "\" /u";
+            // The /u switch, given before the path as Mono's installutil needs it, uninstalls the service at the path stored for it in the registry.
+            proc.StartInfo.Arguments = "/u \"" + path + "\"";
             proc.StartInfo.CreateNoWindow = true;
             proc.StartInfo.UseShellExecute = false;
 
