@@ -300,7 +300,7 @@ namespace System.Management
                 string[] addresses = nic.GetIPProperties().UnicastAddresses
                     .Select(a => a.Address)
                     .Where(a => a.AddressFamily == AddressFamily.InterNetwork || a.AddressFamily == AddressFamily.InterNetworkV6)
-                    .Select(a => a.ToString())
+                    .Select(a => a.ToString().Split('%')[0])
                     .ToArray();
                 bool ipEnabled = nic.OperationalStatus == OperationalStatus.Up && addresses.Length > 0;
                 byte[] mac = nic.GetPhysicalAddress().GetAddressBytes();
