@@ -6,5 +6,6 @@ cd "$(dirname "$0")/.."
 bash stubs/native/build.sh
 export LD_LIBRARY_PATH="$PWD/stubs/native/lib${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 dotnet build NX.sln -nologo -v q
+export PATH="$PATH:$PWD/stubs/tools"
 runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 mono "$runner" tests/bin/Debug/net48/NX.Tests.dll -parallel none -noshadow "$@"
