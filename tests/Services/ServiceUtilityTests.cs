@@ -112,7 +112,7 @@ namespace NX.Tests.Services
 				return;
 			}
 			File.AppendAllText(Environment.GetEnvironmentVariable("NX_SERVICES_FILE"), Name + " Stopped\n");
-			using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Key))
+			using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Key))
 			{
 				key.SetValue("ImagePath", "\"" + GetType().Assembly.Location + "\"");
 			}
@@ -122,7 +122,7 @@ namespace NX.Tests.Services
 		{
 			string file = Environment.GetEnvironmentVariable("NX_SERVICES_FILE");
 			File.WriteAllLines(file, File.ReadAllLines(file).Where(l => !l.StartsWith(Name + " ")).ToArray());
-			Registry.LocalMachine.DeleteSubKeyTree(Key, false);
+			Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(Key, false);
 		}
 	}
 }
