@@ -128,7 +128,6 @@ namespace Stubs.Database
             Match bulk = BulkInsert.Match(CommandText ?? string.Empty);
             if (bulk.Success)
             {
-                Attach(inner);
                 return Bulk(bulk);
             }
             return ToRun().ExecuteNonQuery();
