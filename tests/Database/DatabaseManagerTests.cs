@@ -195,7 +195,7 @@ namespace NX.Tests.Database
 
 				DataRow[] all = DatabaseManager.GetAllCMINHMST(conn, ORACLE).Rows.Cast<DataRow>()
 					.Where(r => (string)r["ENTRY_ID"] == id || (string)r["ENTRY_ID"] == other).ToArray();
-				Assert.Equal(new[] { id + " A new", id + " B other", other + " A new", other + " B newest" },
+				Assert.Equal(new[] { id + " A new", id + " B other", other + " A new", other + " B newest" }.OrderBy(s => s, StringComparer.Ordinal),
 					all.Select(r => string.Join(" ", r["ENTRY_ID"], r["SYS_ID"], r["INST_PRODUCT"])).OrderBy(s => s, StringComparer.Ordinal));
 				Assert.Equal(6, all[0].Table.Columns.Count);
 			}
