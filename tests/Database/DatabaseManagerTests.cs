@@ -16,8 +16,8 @@ namespace NX.Tests.Database
 	/// </summary>
 	public class DatabaseManagerTests
 	{
-		private const int SQLSERVER = (int)DatabaseManager.databaseFlg.SQLServer;
-		private const int ORACLE = (int)DatabaseManager.databaseFlg.Oracle;
+		internal const int SQLSERVER = (int)DatabaseManager.databaseFlg.SQLServer;
+		internal const int ORACLE = (int)DatabaseManager.databaseFlg.Oracle;
 		private const string SERVER = "localhost";
 
 		static DatabaseManagerTests()
@@ -27,7 +27,7 @@ namespace NX.Tests.Database
 		}
 
 		/// <summary>隠されたログイン（UserPasswordDecrypt("") は空）のまま接続する</summary>
-		private static IDbConnection Open(int flag)
+		internal static IDbConnection Open(int flag)
 		{
 			IDbConnection conn = null;
 			Assert.True(DatabaseManager.OpenConnection(ref conn, flag, SERVER, "", ""));
@@ -35,7 +35,7 @@ namespace NX.Tests.Database
 		}
 
 		/// <summary>パラメータ付きで SQL を実行する（テストデータ用）</summary>
-		private static void Run(IDbConnection conn, string sql, params object[] values)
+		internal static void Run(IDbConnection conn, string sql, params object[] values)
 		{
 			using (IDbCommand command = conn.CreateCommand())
 			{
@@ -51,20 +51,20 @@ namespace NX.Tests.Database
 			}
 		}
 
-		private static DataTable Query(IDbConnection conn, int flag, string sql)
+		internal static DataTable Query(IDbConnection conn, int flag, string sql)
 		{
 			DataTable table = new DataTable();
 			DatabaseManager.ExecuteQueryNonTransaction(flag, conn, sql, ref table);
 			return table;
 		}
 
-		private static string NewId(string prefix)
+		internal static string NewId(string prefix)
 		{
 			return prefix + Guid.NewGuid().ToString("N").Substring(0, 12);
 		}
 
 		/// <summary>CMINIMST 1 行と CMINHMST（SYS_ID A は 2 回、B は 1 回、days 日ずらした時刻）を作る</summary>
-		private static void AddEntry(IDbConnection conn, string id, int days = 0)
+		internal static void AddEntry(IDbConnection conn, string id, int days = 0)
 		{
 			Run(conn, "INSERT INTO SSCM.CMINIMST VALUES (@p0, @p1, @p2, '1')", id, "host-" + id, "site-" + id);
 			Run(conn, "INSERT INTO SSCM.CMINHMST VALUES (@p0, 'A', 'old', '1', '0', '0', @p1)", id, new DateTime(2020, 1, 1, 10, 11, 12).AddDays(days));
@@ -72,7 +72,7 @@ namespace NX.Tests.Database
 			Run(conn, "INSERT INTO SSCM.CMINHMST VALUES (@p0, 'B', 'other', '5', '0', '1', @p1)", id, new DateTime(2019, 3, 3, 16, 17, 18).AddDays(days));
 		}
 
-		private static void RemoveEntries(IDbConnection conn, params string[] ids)
+		internal static void RemoveEntries(IDbConnection conn, params string[] ids)
 		{
 			foreach (string id in ids)
 			{
