@@ -70,7 +70,7 @@ namespace QualeVex.NX.Framework.Security
 		/// <summary>
 		/// AES で暗号化し、IV を先頭に付けて Base64 文字列にする
 		/// </summary>
-		private static string Encrypt(string data, string keySource)
+		internal static string Encrypt(string data, string keySource)
 		{
 			using (Aes aes = CreateAes(keySource))
 			{
@@ -91,7 +91,7 @@ namespace QualeVex.NX.Framework.Security
 		/// <summary>
 		/// Encrypt の作った文字列を復号化する
 		/// </summary>
-		private static string Decrypt(string cipherText, string keySource)
+		internal static string Decrypt(string cipherText, string keySource)
 		{
 			byte[] cipher = Convert.FromBase64String(cipherText);
 			using (Aes aes = CreateAes(keySource))

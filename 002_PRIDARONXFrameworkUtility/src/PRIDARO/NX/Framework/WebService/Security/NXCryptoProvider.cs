@@ -1,7 +1,4 @@
-using System;
-using System.IO;
-using System.Security.Cryptography;
-using System.Text;
+using QualeVex.NX.Framework.Security;
 
 namespace PRIDARO.NX.Framework.WebService.Security
 {
@@ -20,20 +17,7 @@ namespace PRIDARO.NX.Framework.WebService.Security
 		/// <returns>暗号化済の文字列</returns>
 		public string Encrypt(string data)
 		{
-			using (Aes aes = CreateAes())
-			{
-				aes.GenerateIV();
-				byte[] plain = Encoding.UTF8.GetBytes(data);
-				using (MemoryStream ms = new MemoryStream())
-				{
-					ms.Write(aes.IV, 0, aes.IV.Length);
-					using (CryptoStream cs = new CryptoStream(ms, aes.CreateEncryptor(), CryptoStreamMode.Write))
-					{
-						cs.Write(plain, 0, plain.Length);
-					}
-					return Convert.ToBase64String(ms.ToArray());
-				}
-			}
+			return NXSecApi.Encrypt(data, KeySource);
 		}
 
 		/// <summary>
@@ -43,35 +27,7 @@ namespace PRIDARO.NX.Framework.WebService.Security
 		/// <returns>暗号化前のデータ</returns>
 		public string Decrypt(string cipherText)
 		{
-			byte[] cipher = Convert.FromBase64String(cipherText);
-			using (Aes aes = CreateAes())
-			{
-				byte[] iv = new byte[aes.BlockSize / 8];
-				if (cipher.Length < iv.Length)
-				{
-					throw new CryptographicException("cipher text is too short");
-				}
-				Array.Copy(cipher, iv, iv.Length);
-				aes.IV = iv;
-				using (ICryptoTransform decryptor = aes.CreateDecryptor())
-				{
-					byte[] plain = decryptor.TransformFinalBlock(cipher, iv.Length, cipher.Length - iv.Length);
-					return Encoding.UTF8.GetString(plain);
-				}
-			}
-		}
-
-		/// <summary>
-		/// 既定の鍵を持つ AES を用意する
-		/// </summary>
-		private static Aes CreateAes()
-		{
-			Aes aes = new AesManaged();
-			using (SHA256 sha = SHA256.Create())
-			{
-				aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(KeySource));
-			}
-			return aes;
+			return NXSecApi.Decrypt(cipherText, KeySource);
 		}
 	}
 }
