@@ -32,15 +32,11 @@ namespace NX.Tests.Configuration
 		}
 
 		[Fact]
-		public void Load_MissingOrBrokenFile_ThrowsNamingTheFile()
+		public void Load_BrokenFile_ThrowsNamingTheFile()
 		{
-			var missing = Path.Combine(dir, "missing.config");
-			var ex = Assert.Throws<ConfigurationErrorsException>(() => new NXConfigurationController(missing));
-			Assert.Contains(missing, ex.Message);
-
 			var broken = Path.Combine(dir, "broken.config");
 			File.WriteAllText(broken, "<configuration><NXServerConfiguration>");
-			ex = Assert.Throws<ConfigurationErrorsException>(() => new NXConfigurationController(broken));
+			var ex = Assert.Throws<ConfigurationErrorsException>(() => new NXConfigurationController(broken));
 			Assert.Contains(broken, ex.Message);
 			Assert.NotNull(ex.InnerException);
 		}

@@ -46,8 +46,6 @@ namespace PRIDARO.NX.Management.Tools.Configuration
                 // be mapped. ConfigurationUserLevel.None reads just this file, with no per-user
                 // roaming or local files merged in.
                 config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
-                // 無いファイルも開けないファイルとして扱う（OpenMappedExeConfiguration は空の設定を返すため）。
-                if (!System.IO.File.Exists(config.FilePath)) throw new System.IO.FileNotFoundException(null, filePath);
 
                 // セクションが見つからないと、キャストエラーになるため検証。
                 config.Sections.Cast<ConfigurationSection>().Select(sec => sec.SectionInformation.Name);

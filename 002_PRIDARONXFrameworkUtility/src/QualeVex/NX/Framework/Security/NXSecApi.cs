@@ -97,10 +97,6 @@ namespace QualeVex.NX.Framework.Security
 			using (Aes aes = CreateAes(keySource))
 			{
 				byte[] iv = new byte[aes.BlockSize / 8];
-				if (cipher.Length < iv.Length)
-				{
-					throw new CryptographicException("cipher text is too short");
-				}
 				Array.Copy(cipher, iv, iv.Length);
 				aes.IV = iv;
 				using (ICryptoTransform decryptor = aes.CreateDecryptor())

@@ -94,8 +94,6 @@ namespace PRIDARO.NX.Framework.WebService.Common
 		{
 			using (TcpClient client = new TcpClient(server, port))
 			{
-				// SmtpClientの既定と同じく100秒で応答待ちを打ち切る
-				client.ReceiveTimeout = 100000;
 				StreamReader reader = new StreamReader(client.GetStream(), Encoding.ASCII);
 				StreamWriter writer = new StreamWriter(client.GetStream(), Encoding.ASCII);
 				writer.NewLine = "\r\n";
