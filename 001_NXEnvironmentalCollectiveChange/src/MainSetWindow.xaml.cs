@@ -566,7 +566,7 @@ namespace NXEnvironmentalCollectiveChange
                 var element = xmlDocElement.Elements("downloadlist")
                     .Select(x => x.Attribute("downloadFolder"))
                     .FirstOrDefault();
-                return installPath + element?.Value + @"\SystemConfig.xml";
+                return installPath + syntheticPath + element?.Value + @"\SystemConfig.xml";
             }
             return string.Empty;
         }
