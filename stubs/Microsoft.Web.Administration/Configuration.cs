@@ -1,6 +1,8 @@
 // Stand-in for the configuration classes of Microsoft.Web.Administration (see ServerManager.cs): sections, elements,
 // attributes and collections of an applicationHost.config/web.config-style XML file, without the IIS schema. A section
-// read at a location holds only what that location's element holds (nothing is inherited from parent locations).
+// read at a location also sees what its parent paths' locations and the server level set: an attribute it does not set
+// comes from the nearest of them that does, and a collection lists the inherited entries first, then its own. Writes go
+// only into the location's own element.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -42,6 +44,8 @@ namespace Microsoft.Web.Administration
         public ConfigurationSection GetSection(string sectionPath, string locationPath)
         {
             XElement parent = document.Root;
+            // 親パスの location (近い順)、最後にサーバー全体から引き継ぐ要素
+            List<XElement> inherited = new List<XElement>();
             if (!string.IsNullOrEmpty(locationPath))
             {
                 parent = FindLocations(locationPath).FirstOrDefault();
@@ -50,12 +54,20 @@ namespace Microsoft.Web.Administration
                     parent = new XElement("location", new XAttribute("path", locationPath));
                     document.Root.Add(parent);
                 }
+                string parentPath = locationPath.Trim('/');
+                while (parentPath.Contains("/"))
+                {
+                    parentPath = parentPath.Substring(0, parentPath.LastIndexOf('/'));
+                    inherited.AddRange(FindLocations(parentPath));
+                }
+                inherited.Add(document.Root);
             }
             foreach (string name in sectionPath.Split('/'))
             {
                 parent = ConfigurationElement.Child(parent, name);
+                inherited = inherited.Select(e => e.Element(name)).Where(e => e != null).ToList();
             }
-            return new ConfigurationSection(parent);
+            return new ConfigurationSection(parent, inherited);
         }
 
         /// <summary>
@@ -96,7 +108,7 @@ namespace Microsoft.Web.Administration
     /// </summary>
     public sealed class ConfigurationSection : ConfigurationElement
     {
-        internal ConfigurationSection(XElement element) : base(element)
+        internal ConfigurationSection(XElement element, List<XElement> inherited) : base(element, inherited)
         {
         }
     }
@@ -108,9 +120,23 @@ namespace Microsoft.Web.Administration
     {
         internal readonly XElement Element;
 
-        internal ConfigurationElement(XElement element)
+        // 引き継ぐ親の要素 (近い順)
+        internal readonly List<XElement> Inherited;
+
+        // Attributes IIS's schema types as flags, read as their number (by name: IIS's documented values).
+        private static readonly Dictionary<string, Dictionary<string, int>> Flags = new Dictionary<string, Dictionary<string, int>>
+        {
+            { "sslFlags", new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase) { { "None", 0 }, { "Ssl", 8 }, { "SslNegotiateCert", 32 }, { "SslRequireCert", 64 }, { "SslMapCert", 128 }, { "Ssl128", 256 } } },
+        };
+
+        internal ConfigurationElement(XElement element) : this(element, new List<XElement>())
+        {
+        }
+
+        internal ConfigurationElement(XElement element, List<XElement> inherited)
         {
             Element = element;
+            Inherited = inherited;
         }
 
         /// <summary>属性値 (無い属性は null)</summary>
@@ -141,11 +167,18 @@ namespace Microsoft.Web.Administration
         }
 
         /// <summary>
-        /// 属性値を返します (無い属性は null)。
+        /// 属性値を返します (無い属性は親から引き継ぎ、どこにも無ければ null)。
         /// </summary>
         public object GetAttributeValue(string attributeName)
         {
-            return (string)Element.Attribute(attributeName);
+            string text = new[] { Element }.Concat(Inherited).Select(e => (string)e.Attribute(attributeName)).FirstOrDefault(v => v != null);
+            Dictionary<string, int> names;
+            int number;
+            if (text != null && Flags.TryGetValue(attributeName, out names) && !int.TryParse(text, out number))
+            {
+                return text.Split(',').Sum(name => names[name.Trim()]);
+            }
+            return text;
         }
 
         /// <summary>
@@ -170,7 +203,7 @@ namespace Microsoft.Web.Administration
         /// </summary>
         public ConfigurationElementCollection GetCollection()
         {
-            return new ConfigurationElementCollection(Element);
+            return new ConfigurationElementCollection(Element, Inherited);
         }
 
         /// <summary>
@@ -178,7 +211,8 @@ namespace Microsoft.Web.Administration
         /// </summary>
         public ConfigurationElementCollection GetCollection(string collectionName)
         {
-            return new ConfigurationElementCollection(Child(Element, collectionName));
+            return new ConfigurationElementCollection(Child(Element, collectionName),
+                Inherited.Select(e => e.Element(collectionName)).Where(e => e != null).ToList());
         }
 
         internal static XElement Child(XElement parent, string name)
@@ -233,6 +267,7 @@ namespace Microsoft.Web.Administration
 
     /// <summary>
     /// 構成要素のコレクション。項目は、コレクション要素ごとに決まったタグ名 (既定は add) の子要素です。
+    /// 引き継いだ項目 (遠い親から順) の後に自身の項目が並びます。追加は自身の要素にだけ書きます。
     /// </summary>
     public sealed class ConfigurationElementCollection : ConfigurationElement, IEnumerable<ConfigurationElement>
     {
@@ -248,10 +283,14 @@ namespace Microsoft.Web.Administration
         {
         }
 
+        internal ConfigurationElementCollection(XElement element, List<XElement> inherited) : base(element, inherited)
+        {
+        }
+
         /// <summary>項目数</summary>
         public int Count
         {
-            get { return Items.Count(); }
+            get { return AllItems.Count(); }
         }
 
         private IEnumerable<XElement> Items
@@ -264,6 +303,14 @@ namespace Microsoft.Web.Administration
                     itemName = "add";
                 }
                 return Element.Elements(itemName);
+            }
+        }
+
+        private IEnumerable<XElement> AllItems
+        {
+            get
+            {
+                return Enumerable.Reverse(Inherited).SelectMany(e => new ConfigurationElementCollection(e).Items).Concat(Items);
             }
         }
 
@@ -307,7 +354,7 @@ namespace Microsoft.Web.Administration
         /// </summary>
         public IEnumerator<ConfigurationElement> GetEnumerator()
         {
-            return Items.Select(e => new ConfigurationElement(e)).ToList().GetEnumerator();
+            return AllItems.Select(e => new ConfigurationElement(e)).ToList().GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()

@@ -132,17 +132,23 @@ namespace NX.Tests.Iis
 		[Fact]
 		public void DefaultDocument_DirectoryBrowse_UploadSize_AtLocations()
 		{
+			// 自身の一覧とサーバー全体から引き継いだ一覧
 			Assert.True(IisSetUtility.CheckDefaultDocument(Site, "/legacy", "index.htm"));
-			Assert.False(IisSetUtility.CheckDefaultDocument(Site, "/legacy", "top.aspx"));
-			IisSetUtility.AddDefaultDocument(Site, "/legacy", "top.aspx");
-			Assert.True(IisSetUtility.CheckDefaultDocument(Site, "/legacy", "top.aspx"));
-			XElement doc = Location(Site + "/legacy").Descendants("defaultDocument").Single();
+			Assert.True(IisSetUtility.CheckDefaultDocument(Site, "/nx", "index.html"));
+			Assert.False(IisSetUtility.CheckDefaultDocument(Site, "/nx", "top.aspx"));
+			IisSetUtility.AddDefaultDocument(Site, "/nx", "top.aspx");
+			Assert.True(IisSetUtility.CheckDefaultDocument(Site, "/nx", "top.aspx"));
+			XElement doc = Location(Site + "/nx").Descendants("defaultDocument").Single();
 			Assert.Equal("true", (string)doc.Attribute("enabled"));
-			Assert.Equal(new[] { "top.aspx", "index.htm" }, doc.Descendants("add").Select(e => (string)e.Attribute("value")));
+			Assert.Equal(new[] { "top.aspx" }, doc.Descendants("add").Select(e => (string)e.Attribute("value")));
+			Assert.Equal(2, Config().Element("system.webServer").Descendants("add").Count());
 
+			// 無い値はサーバー全体 (false) から、/nx/sub は /nx から引き継ぐ
 			Assert.False(IisSetUtility.CheckDirectoryBrowser(Site, "/nx"));
 			IisSetUtility.SetDirectoryBrowser(Site, "/nx", true);
 			Assert.True(IisSetUtility.CheckDirectoryBrowser(Site, "/nx"));
+			Assert.True(IisSetUtility.CheckDirectoryBrowser(Site, "/nx/sub"));
+			Assert.False(IisSetUtility.CheckDirectoryBrowser(Site, "/legacy"));
 			IisSetUtility.SetDirectoryBrowser(Site, "/nx", false);
 			Assert.False(IisSetUtility.CheckDirectoryBrowser(Site, "/nx"));
 			// disabling leaves the flags written when it was enabled
@@ -157,6 +163,10 @@ namespace NX.Tests.Iis
 		public void Ssl_OnlyFlagEightCounts_AndLocationsRemovedByName()
 		{
 			Assert.False(IisSetUtility.CheckSSL(Site + "/nx"));
+			// /legacy follows the site's sslFlags="Ssl"
+			Assert.True(IisSetUtility.CheckSSL(Site + "/legacy"));
+			IisSetUtility.SetSSL(Site, false);
+			Assert.False(IisSetUtility.CheckSSL(Site + "/legacy"));
 			// 264 = SSL required plus a client-certificate bit
 			Assert.False(IisSetUtility.CheckSSL(Site + "/nxadmin"));
 			IisSetUtility.SetSSL(Site + "/nx", true);
@@ -166,7 +176,7 @@ namespace NX.Tests.Iis
 
 			// "Default Web Site/nx" is contained in ".../nxadmin" as well
 			IisSetUtility.DeleteAppHostLocation(Site, "nx");
-			Assert.Equal(new[] { Site + "/legacy" }, Config().Elements("location").Select(e => (string)e.Attribute("path")));
+			Assert.Equal(new[] { Site, Site + "/legacy" }, Config().Elements("location").Select(e => (string)e.Attribute("path")));
 		}
 
 		[Fact]
