@@ -26,7 +26,9 @@ namespace Stubs.Database
         //BULK INSERT の名前の各部分
         private static readonly Regex NamePart = new Regex(@"\[(?<name>(?:[^\]]|\]\])+)\]|(?<name>\w+)");
         //BULK INSERT の WITH の文字列オプション
-        private static readonly Regex BulkOption = new Regex(@"(?<key>DATAFILETYPE|FIELDTERMINATOR|ROWTERMINATOR)\s*=\s*'(?<value>(?:[^']|'')*)'", OPTIONS);
+        private static readonly Regex BulkOption = new Regex(@"(?<key>DATAFILETYPE|FIELDTERMINATOR|ROWTERMINATOR|ERRORFILE)\s*=\s*'(?<value>(?:[^']|'')*)'", OPTIONS);
+        //BULK INSERT の WITH の MAXERRORS
+        private static readonly Regex BulkMaxErrors = new Regex(@"MAXERRORS\s*=\s*(?<value>\d+)", OPTIONS);
         //ALTER SESSION SET NLS_DATE_FORMAT='f' (Oracle)
         private static readonly Regex AlterSessionDateFormat = new Regex(@"^\s*ALTER\s+SESSION\s+SET\s+NLS_DATE_FORMAT\s*=\s*'(?<format>(?:[^']|'')*)'\s*;?\s*$", OPTIONS);
         //ALTER TABLE t LOGGING|NOLOGGING (Oracle)
@@ -223,7 +225,9 @@ namespace Stubs.Database
         }
 
         /// <summary>
-        /// BULK INSERT: データファイル（widechar は UTF-16）を行と列の区切りで分け、COPY でテーブルへ読み込む
+        /// BULK INSERT: データファイル（widechar は UTF-16）を行と列の区切りで分け、COPY でテーブルへ読み込む。
+        /// MAXERRORS か ERRORFILE があれば 1 行ずつ読み込み、PostgreSQL が拒んだ行（データ・制約の誤り）はデータファイルのまま
+        /// ERRORFILE に書いて残りを読み込む。拒んだ行が MAXERRORS（無ければ 0）を超えると、何も読み込まずに失敗する。
         /// </summary>
         /// <returns>読み込んだ行数</returns>
         private int Bulk(Match match)
@@ -239,6 +243,7 @@ namespace Stubs.Database
             Encoding encoding = Encoding.UTF8;
             string fieldTerminator = "\t";
             string rowTerminator = "\n";
+            string errorFile = null;
             foreach (Match option in BulkOption.Matches(match.Groups["options"].Value))
             {
                 string value = option.Groups["value"].Value.Replace("''", "'");
@@ -253,6 +258,9 @@ namespace Stubs.Database
                     case "ROWTERMINATOR":
                         rowTerminator = Unescape(value);
                         break;
+                    case "ERRORFILE":
+                        errorFile = value;
+                        break;
                 }
             }
 
@@ -262,30 +270,96 @@ namespace Stubs.Database
                 text = reader.ReadToEnd();
             }
 
-            int rows = 0;
-            using (TextWriter writer = connection.Inner.BeginTextImport("COPY " + string.Join(".", parts) + " FROM STDIN"))
+            //データファイルの行と、その COPY の行
+            List<string> rows = new List<string>();
+            List<string> copyRows = new List<string>();
+            foreach (string row in text.Split(new[] { rowTerminator }, StringSplitOptions.None))
             {
-                foreach (string row in text.Split(new[] { rowTerminator }, StringSplitOptions.None))
+                //行区切り '\n' は CR LF も受ける
+                string line = rowTerminator == "\n" ? row.TrimEnd('\r') : row;
+                if (line.Length == 0)
                 {
-                    //行区切り '\n' は CR LF も受ける
-                    string line = rowTerminator == "\n" ? row.TrimEnd('\r') : row;
-                    if (line.Length == 0)
+                    continue;
+                }
+                string[] fields = line.Split(new[] { fieldTerminator }, StringSplitOptions.None);
+                for (int i = 0; i < fields.Length; i++)
+                {
+                    //空の値は NULL
+                    fields[i] = fields[i].Length == 0 ? @"\N"
+                        : fields[i].Replace(@"\", @"\\").Replace("\t", @"\t").Replace("\n", @"\n").Replace("\r", @"\r");
+                }
+                rows.Add(row);
+                copyRows.Add(string.Join("\t", fields));
+            }
+
+            string copy = "COPY " + string.Join(".", parts) + " FROM STDIN";
+            Match maxErrorsOption = BulkMaxErrors.Match(match.Groups["options"].Value);
+            if (!maxErrorsOption.Success && errorFile == null)
+            {
+                Copy(copy, copyRows);
+                return copyRows.Count;
+            }
+
+            //拒まれた行でトランザクションが中断しないよう、行ごとにセーブポイントを置く（トランザクションが無ければこの文だけのものを使う）
+            int maxErrors = maxErrorsOption.Success ? int.Parse(maxErrorsOption.Groups["value"].Value) : 0;
+            NpgsqlTransaction own = transaction == null ? connection.Inner.BeginTransaction() : null;
+            NpgsqlTransaction current = own ?? transaction.Inner;
+            List<string> refused = new List<string>();
+            try
+            {
+                current.Save("bulk_insert");
+                for (int i = 0; i < rows.Count; i++)
+                {
+                    current.Save("bulk_insert_row");
+                    try
                     {
-                        continue;
+                        Copy(copy, new[] { copyRows[i] });
+                        current.Release("bulk_insert_row");
                     }
-                    string[] fields = line.Split(new[] { fieldTerminator }, StringSplitOptions.None);
-                    for (int i = 0; i < fields.Length; i++)
+                    catch (PostgresException e) when (e.SqlState.StartsWith("22") || e.SqlState.StartsWith("23"))
                     {
-                        //空の値は NULL
-                        fields[i] = fields[i].Length == 0 ? @"\N"
-                            : fields[i].Replace(@"\", @"\\").Replace("\t", @"\t").Replace("\n", @"\n").Replace("\r", @"\r");
+                        current.Rollback("bulk_insert_row");
+                        refused.Add(rows[i]);
+                        if (refused.Count > maxErrors)
+                        {
+                            current.Rollback("bulk_insert");
+                            throw;
+                        }
                     }
-                    writer.Write(string.Join("\t", fields));
-                    writer.Write("\n");
-                    rows++;
+                }
+                current.Release("bulk_insert");
+                if (own != null)
+                {
+                    own.Commit();
                 }
             }
-            return rows;
+            finally
+            {
+                if (errorFile != null && refused.Count > 0)
+                {
+                    File.WriteAllText(errorFile, string.Join(rowTerminator, refused) + rowTerminator, encoding);
+                }
+                if (own != null)
+                {
+                    own.Dispose();
+                }
+            }
+            return rows.Count - refused.Count;
+        }
+
+        /// <summary>
+        /// COPY の行をテーブルへ読み込む
+        /// </summary>
+        private void Copy(string copy, IEnumerable<string> copyRows)
+        {
+            using (TextWriter writer = connection.Inner.BeginTextImport(copy))
+            {
+                foreach (string copyRow in copyRows)
+                {
+                    writer.Write(copyRow);
+                    writer.Write("\n");
+                }
+            }
         }
 
         /// <summary>

@@ -282,12 +282,13 @@ namespace NX.Tests.Database
 		}
 
 		[Fact]
-		public void BulkInsertForSQLServer_LoadsWidecharFile()
+		public void BulkInsertForSQLServer_LoadsWidecharFile_RefusedRowToErrorFile()
 		{
 			string kai = NewId("BK");
 			string file = Path.Combine(Path.GetTempPath(), kai + ".dat");
+			string bad = kai + "\tuser3\tPC-3\tnot-a-date\tbad\r\n";
 			File.WriteAllText(file, kai + "\tuser1\tPC-1\t2023-05-06 07:08:09\tlogin\r\n"
-				+ kai + "\tuser2\t\t2023-05-06 07:08:10\tメッセージ\\x\r\n", Encoding.Unicode);
+				+ bad + kai + "\tuser2\t\t2023-05-06 07:08:10\tメッセージ\\x\r\n", Encoding.Unicode);
 			IDbConnection conn = Open(SQLSERVER);
 			try
 			{
@@ -301,12 +302,14 @@ namespace NX.Tests.Database
 				Assert.Equal(new object[] { kai, "user1", "PC-1", new DateTime(2023, 5, 6, 7, 8, 9), "login" }, mine[0].ItemArray);
 				Assert.Equal(DBNull.Value, mine[1]["MACHINE_NAME"]);
 				Assert.Equal("メッセージ\\x", mine[1]["MESSAGE"]);
+				Assert.Equal(bad, File.ReadAllText(file + ".err", Encoding.Unicode));
 			}
 			finally
 			{
 				Run(conn, "DELETE FROM SSCM.CMCOMLOG WHERE KAI_CODE = @p0", kai);
 				DatabaseManager.CloseConnection(conn);
 				File.Delete(file);
+				File.Delete(file + ".err");
 			}
 		}
 
