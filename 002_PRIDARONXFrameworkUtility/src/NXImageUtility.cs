@@ -62,7 +62,9 @@ namespace PRIDARO.NX.Framework.Utility
 
 				// サムネイル用イメージを作成
 				var thumbImg = originalImage.GetThumbnailImage((int)thumbW, (int)thumbH, () => false, IntPtr.Zero);
-				// サムネイル用イメージを保存する
+				// サムネイル用イメージを保存する（元のイメージとサムネイル用イメージも破棄する）
+				using (originalImage)
+				using (thumbImg)
 				using (var outputStream = new MemoryStream())
 				{
 					thumbImg.Save(outputStream, imageFormat);

@@ -262,7 +262,7 @@ namespace PRIDARO.NX.Framework.Utility
 			if (!typeof(ReqType).IsAssignableFrom(instType))
 			{
 				string id = null;
-				string[] parameters = null;
+				string[] parameters = { className, typeof(ReqType).FullName };
 				// 型情報からインタフェースかクラスかを判別し、メッセージを生成する
 				if (typeof(ReqType).IsInterface)
 				{
