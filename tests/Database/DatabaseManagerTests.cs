@@ -188,14 +188,17 @@ namespace NX.Tests.Database
 				AddEntry(conn, id);
 				AddEntry(conn, other, 1);
 				Run(conn, "INSERT INTO SSCM.CMINHMST VALUES (@p0, 'B', 'newest', '6', '0', '0', @p1)", other, new DateTime(2022, 4, 4, 19, 20, 21));
+				// C の古い行は B の最新と同じ時刻
+				Run(conn, "INSERT INTO SSCM.CMINHMST VALUES (@p0, 'C', 'stale', '1', '0', '0', @p1)", id, new DateTime(2019, 3, 3, 16, 17, 18));
+				Run(conn, "INSERT INTO SSCM.CMINHMST VALUES (@p0, 'C', 'current', '3', '0', '0', @p1)", id, new DateTime(2023, 5, 5, 8, 9, 10));
 
 				DataTable byId = DatabaseManager.GetByEntryIDCMINHMST(conn, SQLSERVER, id);
-				Assert.Equal(new[] { "A new 2 1 3", "B other 5 0 1" }, byId.Rows.Cast<DataRow>()
+				Assert.Equal(new[] { "A new 2 1 3", "B other 5 0 1", "C current 3 0 0" }, byId.Rows.Cast<DataRow>()
 					.Select(r => string.Join(" ", r["SYS_ID"], r["INST_PRODUCT"], r["MJR_VER"], r["MNR_VER"], r["RVSN"])).OrderBy(s => s));
 
 				DataRow[] all = DatabaseManager.GetAllCMINHMST(conn, ORACLE).Rows.Cast<DataRow>()
 					.Where(r => (string)r["ENTRY_ID"] == id || (string)r["ENTRY_ID"] == other).ToArray();
-				Assert.Equal(new[] { id + " A new", id + " B other", other + " A new", other + " B newest" }.OrderBy(s => s, StringComparer.Ordinal),
+				Assert.Equal(new[] { id + " A new", id + " B other", id + " C current", other + " A new", other + " B newest" }.OrderBy(s => s, StringComparer.Ordinal),
 					all.Select(r => string.Join(" ", r["ENTRY_ID"], r["SYS_ID"], r["INST_PRODUCT"])).OrderBy(s => s, StringComparer.Ordinal));
 				Assert.Equal(6, all[0].Table.Columns.Count);
 			}

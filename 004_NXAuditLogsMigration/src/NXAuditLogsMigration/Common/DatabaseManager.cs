@@ -288,11 +288,10 @@ namespace NXAuditLogsMigration.Common
         {
             string sql = string.Empty;
 
-            // INST_TIME values are the maximum per SYS_ID, but the outer filter matches them
-            // against any row of the entry. A row of another SYS_ID that happens to share one of
-            // those timestamps is also returned.
-            sql = "SELECT ENTRY_ID, SYS_ID, INST_PRODUCT, MJR_VER, MNR_VER, RVSN FROM SSCM.CMINHMST\r\n" +
-                           "                             WHERE ENTRY_ID = '{0}' And INST_TIME IN(SELECT Max(INST_TIME) FROM SSCM.CMINHMST WHERE ENTRY_ID = '{1}' GROUP BY SYS_ID)";
+            // Each row is compared with the latest INST_TIME of its own SYS_ID under the entry, so
+            // a row of another SYS_ID that shares that timestamp is not returned.
+            sql = "SELECT ENTRY_ID, SYS_ID, INST_PRODUCT, MJR_VER, MNR_VER, RVSN FROM SSCM.CMINHMST H\r\n" +
+                           "                             WHERE ENTRY_ID = '{0}' And INST_TIME = (SELECT Max(INST_TIME) FROM SSCM.CMINHMST WHERE ENTRY_ID = '{1}' And SYS_ID = H.SYS_ID)";
 
             //Select文の作成
             //エントリーID毎に格納されている最新のバージョン情報が格納されていること
@@ -315,10 +314,10 @@ namespace NXAuditLogsMigration.Common
         {
             string sql = string.Empty;
 
-            // Latest rows are taken per SYS_ID and ENTRY_ID, but matching is by timestamp alone. A
-            // row is therefore returned whenever its INST_TIME equals any group's maximum.
-            sql = "SELECT ENTRY_ID, SYS_ID, INST_PRODUCT, MJR_VER, MNR_VER, RVSN FROM SSCM.CMINHMST\r\n" +
-                           "                             WHERE INST_TIME IN(SELECT Max(INST_TIME) FROM SSCM.CMINHMST GROUP BY SYS_ID,Entry_ID)";
+            // Latest rows are taken per SYS_ID and ENTRY_ID; each row is compared with the maximum
+            // INST_TIME of its own SYS_ID and ENTRY_ID.
+            sql = "SELECT ENTRY_ID, SYS_ID, INST_PRODUCT, MJR_VER, MNR_VER, RVSN FROM SSCM.CMINHMST H\r\n" +
+                           "                             WHERE INST_TIME = (SELECT Max(INST_TIME) FROM SSCM.CMINHMST WHERE SYS_ID = H.SYS_ID And Entry_ID = H.ENTRY_ID)";
 
             //Select文の作成
             //全確認電文情報が格納されていること
