@@ -30,11 +30,11 @@ namespace NXEnvironmentalCollectiveChange
         public static DataTable FillChoiceColumnsByParameters(IDbConnection connection,int databaseFlag, string entryID)
         {
             string strQuery = string.Empty;
-            // Returns the rows of this entry whose INST_TIME equals the latest install time of any
-            // SYS_ID under the entry, so each system contributes its most recent install record.
+            // Returns the rows of this entry whose INST_TIME equals the latest install time of the
+            // same SYS_ID under the entry, so each system contributes its most recent install record.
             // Equal maximum times can yield several rows for one system.
-            strQuery = @"SELECT ENTRY_ID, SYS_ID, INST_PRODUCT, MJR_VER, MNR_VER, RVSN FROM SSCM.CMINHMST
-                             WHERE ENTRY_ID = '{0}' And INST_TIME IN(SELECT Max(INST_TIME) FROM SSCM.CMINHMST WHERE ENTRY_ID = '{1}' GROUP BY SYS_ID)";
+            strQuery = @"SELECT ENTRY_ID, SYS_ID, INST_PRODUCT, MJR_VER, MNR_VER, RVSN FROM SSCM.CMINHMST H
+                             WHERE ENTRY_ID = '{0}' And INST_TIME = (SELECT Max(INST_TIME) FROM SSCM.CMINHMST WHERE ENTRY_ID = '{1}' And SYS_ID = H.SYS_ID)";
             DataTable resultDataTable = new DataTable();
             // The escaped entry ID fills both placeholders, the outer filter and the subquery, so
             // both compare against the same literal.
@@ -54,10 +54,11 @@ namespace NXEnvironmentalCollectiveChange
         public static DataTable FillChoiceColumns(IDbConnection connection,int databaseFlag)
         {
             string strQuery = string.Empty;
-            // Latest install per SYS_ID and ENTRY_ID pair across the whole table, with no entry
-            // filter. An empty table gives an empty DataTable.
-            strQuery = @"SELECT ENTRY_ID, SYS_ID, INST_PRODUCT, MJR_VER, MNR_VER, RVSN FROM SSCM.CMINHMST
-                             WHERE INST_TIME IN(SELECT Max(INST_TIME) FROM SSCM.CMINHMST GROUP BY SYS_ID,Entry_ID)";
+            // Latest install per SYS_ID and ENTRY_ID pair across the whole table, each row compared
+            // with the latest time of its own pair, with no entry filter. An empty table gives an
+            // empty DataTable.
+            strQuery = @"SELECT ENTRY_ID, SYS_ID, INST_PRODUCT, MJR_VER, MNR_VER, RVSN FROM SSCM.CMINHMST H
+                             WHERE INST_TIME = (SELECT Max(INST_TIME) FROM SSCM.CMINHMST WHERE SYS_ID = H.SYS_ID And Entry_ID = H.ENTRY_ID)";
             DataTable resultDataTable = new DataTable();
             DatabaseManager.ExecuteQueryNonTransaction(databaseFlag, connection, strQuery, ref resultDataTable);
 

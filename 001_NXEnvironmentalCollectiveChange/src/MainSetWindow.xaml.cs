@@ -91,6 +91,7 @@ namespace NXEnvironmentalCollectiveChange
                     MessageBox.Show(this, "「レジストリ(EntryID):」に値がありません。",
                         "ErrorMassage", MessageBoxButton.OK, MessageBoxImage.Error);
                     this.CombSite.Focus();
+                    this.buttonSettingsCommit.IsEnabled = true;
                     return;
                 }
 
@@ -714,19 +715,26 @@ namespace NXEnvironmentalCollectiveChange
             string myUserPassword = sec.UserPasswordDecrypt("");
 
             DatabaseManager.OpenConnection(ref conn, this.dbKind, this.connectionString, myUserId, myUserPassword);
-            DataTable tableCMINIMST = CMIniMstDL.FillChoiceColumnsByPrimaryKey(conn, this.dbKind, this.textBoxRegEntryID.Text);
-            DataTable tableCMINHMST = CMInhMstDL.FillChoiceColumnsByParameters(conn, this.dbKind, this.textBoxRegEntryID.Text);
-
-
-            if (tableCMINIMST.Rows.Count <= 0 || tableCMINHMST.Rows.Count <= 0)
+            try
             {
-                // CMINIMST.EntryIDがない場合、データベース情報をすべて取得する。
-                tableCMINIMST = CMIniMstDL.FillChoiceColumns(conn, this.dbKind);
-                // CMINIMST.EntryIDがない場合、データベース情報をすべて取得する。
-                tableCMINHMST = CMInhMstDL.FillChoiceColumns(conn, this.dbKind);
+                DataTable tableCMINIMST = CMIniMstDL.FillChoiceColumnsByPrimaryKey(conn, this.dbKind, this.textBoxRegEntryID.Text);
+                DataTable tableCMINHMST = CMInhMstDL.FillChoiceColumnsByParameters(conn, this.dbKind, this.textBoxRegEntryID.Text);
+
+
+                if (tableCMINIMST.Rows.Count <= 0 || tableCMINHMST.Rows.Count <= 0)
+                {
+                    // CMINIMST.EntryIDがない場合、データベース情報をすべて取得する。
+                    tableCMINIMST = CMIniMstDL.FillChoiceColumns(conn, this.dbKind);
+                    // CMINIMST.EntryIDがない場合、データベース情報をすべて取得する。
+                    tableCMINHMST = CMInhMstDL.FillChoiceColumns(conn, this.dbKind);
+                }
+                SetInstallInformationToListView(tableCMINIMST, tableCMINHMST);
             }
-            SetInstallInformationToListView(tableCMINIMST, tableCMINHMST);
-            DatabaseManager.CloseConnection(conn);
+            finally
+            {
+                // 取得や一覧の作成に失敗しても接続は閉じる
+                DatabaseManager.CloseConnection(conn);
+            }
         }
 
         /// <summary>

@@ -27,14 +27,17 @@ namespace NX.Tests.EnvironmentalCollectiveChange
 			{
 				Db.AddEntry(conn, id);
 				Db.AddEntry(conn, other, 1);
+				// C の古い行は B の最新と同じ時刻
+				Db.Run(conn, "INSERT INTO SSCM.CMINHMST VALUES (@p0, 'C', 'stale', '1', '0', '0', @p1)", id, new DateTime(2019, 3, 3, 16, 17, 18));
+				Db.Run(conn, "INSERT INTO SSCM.CMINHMST VALUES (@p0, 'C', 'current', '3', '0', '0', @p1)", id, new DateTime(2023, 5, 5, 8, 9, 10));
 
 				Assert.Equal(new[] { id + " host-" + id + " site-" + id }, Rows(CMIniMstDL.FillChoiceColumnsByPrimaryKey(conn, Db.SQLSERVER, id)));
-				Assert.Equal(new[] { id + " A new 2 1 3", id + " B other 5 0 1" }, Rows(CMInhMstDL.FillChoiceColumnsByParameters(conn, Db.SQLSERVER, id)));
+				Assert.Equal(new[] { id + " A new 2 1 3", id + " B other 5 0 1", id + " C current 3 0 0" }, Rows(CMInhMstDL.FillChoiceColumnsByParameters(conn, Db.SQLSERVER, id)));
 				Assert.Empty(CMIniMstDL.FillChoiceColumnsByPrimaryKey(conn, Db.ORACLE, id + "' OR '1'='1").Rows);
 
 				Assert.Equal(new[] { id, other }.OrderBy(s => s, StringComparer.Ordinal),
 					Rows(CMIniMstDL.FillChoiceColumns(conn, Db.ORACLE)).Where(r => r.StartsWith(id) || r.StartsWith(other)).Select(r => r.Split(' ')[0]));
-				Assert.Equal(new[] { id + " A new 2 1 3", id + " B other 5 0 1", other + " A new 2 1 3", other + " B other 5 0 1" }.OrderBy(s => s, StringComparer.Ordinal),
+				Assert.Equal(new[] { id + " A new 2 1 3", id + " B other 5 0 1", id + " C current 3 0 0", other + " A new 2 1 3", other + " B other 5 0 1" }.OrderBy(s => s, StringComparer.Ordinal),
 					Rows(CMInhMstDL.FillChoiceColumns(conn, Db.ORACLE)).Where(r => r.StartsWith(id) || r.StartsWith(other)));
 			}
 			finally
