@@ -76,7 +76,7 @@ namespace NX.Tests.Registry
 			const string instances = @"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\";
 			using (RegistryKey svc = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(services + "NXTestsService"))
 			{
-				svc.SetValue("ImagePath", "\"/opt/nx/NX Service.exe\"");
+				svc.SetValue("ImagePath", "\"/opt/nx/NX Service.exe\" -service");
 			}
 			const string sqlServer = @"SOFTWARE\Microsoft\Microsoft SQL Server";
 			bool hadSqlServer = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sqlServer) != null;

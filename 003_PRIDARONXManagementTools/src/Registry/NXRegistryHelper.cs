@@ -83,7 +83,10 @@ namespace PRIDARO.NX.Management.Tools.Registry
 		{
 			// DeleteSubKeyTree removes the install key and everything below it, and throws if that
 			// key does not exist.
-			Microsoft.Win32.Registry.LocalMachine.CreateSubKey(SUBKEY_QUALEVEX).DeleteSubKeyTree(installName);
+			using (RegistryKey parentKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(SUBKEY_QUALEVEX))
+			{
+				parentKey.DeleteSubKeyTree(installName);
+			}
 		}
 
 		/// <summary>
@@ -166,6 +169,7 @@ namespace PRIDARO.NX.Management.Tools.Registry
 			}
 
 			String[] regSubKeyName = regKey.GetSubKeyNames();
+			regKey.Close();
 
 			return regSubKeyName;
 		}
@@ -185,7 +189,9 @@ namespace PRIDARO.NX.Management.Tools.Registry
 			}
 
 			// The cast throws when MajorVersion is missing (null unboxing) or is not a DWORD.
-			return (int)regKey.GetValue("MajorVersion");
+			int majorVersion = (int)regKey.GetValue("MajorVersion");
+			regKey.Close();
+			return majorVersion;
 		}
 	}
 }

@@ -108,7 +108,10 @@ namespace PRIDARO.NX.Management.Tools.Registry
 		public void DeleteSubKey()
 		{
 			// Removes the install key with all subkeys and throws if it does not exist.
-			Microsoft.Win32.Registry.LocalMachine.CreateSubKey(SUBKEY_QUALEVEX).DeleteSubKeyTree(installName);
+			using (RegistryKey parentKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(SUBKEY_QUALEVEX))
+			{
+				parentKey.DeleteSubKeyTree(installName);
+			}
 		}
 
 		/// <summary>
@@ -234,6 +237,7 @@ namespace PRIDARO.NX.Management.Tools.Registry
 			}
 
 			String[] regSubKeyName = regKey.GetSubKeyNames();
+			regKey.Close();
 
 			return regSubKeyName;
 		}
@@ -254,6 +258,7 @@ namespace PRIDARO.NX.Management.Tools.Registry
 			}
 
 			String[] regSubKeyName = regKey.GetSubKeyNames();
+			regKey.Close();
 
 			return regSubKeyName;
 		}
@@ -276,14 +281,15 @@ namespace PRIDARO.NX.Management.Tools.Registry
 
 			// Throws if the service key exists but has no ImagePath.
 			string execPath = regKey.GetValue(IMAGE_PATH).ToString();
+			regKey.Close();
 			// ダブルクォートが付加されていたら削除
 			if (!String.IsNullOrEmpty(execPath))
 			{
 				if (execPath.StartsWith(@""""))
 				{
-					// Drops the first and last character, e.g. "\"C:\\A\\b.exe\"" becomes
-					// C:\A\b.exe; any arguments after the closing quote remain.
-					execPath = execPath.Substring(1, execPath.Length - 2);
+					// Takes the text between the quotes, e.g. "\"C:\\A\\b.exe\" -k" becomes
+					// C:\A\b.exe; arguments after the closing quote are dropped.
+					execPath = execPath.Split('"')[1];
 				}
 			}
 			return execPath;

@@ -105,7 +105,10 @@ namespace PRIDARO.NX.Management.Tools.Registry
 		public void DeleteSubKey()
 		{
 			// Removes the install key with all subkeys and throws if it does not exist.
-			Microsoft.Win32.Registry.LocalMachine.CreateSubKey(SUBKEY_QUALEVEX_SSO).DeleteSubKeyTree(installName);
+			using (RegistryKey parentKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(SUBKEY_QUALEVEX_SSO))
+			{
+				parentKey.DeleteSubKeyTree(installName);
+			}
 		}
 
 		/// <summary>
@@ -235,6 +238,7 @@ namespace PRIDARO.NX.Management.Tools.Registry
 			}
 
 			String[] regSubKeyName = regKey.GetSubKeyNames();
+			regKey.Close();
 
 			return regSubKeyName;
 		}
@@ -255,6 +259,7 @@ namespace PRIDARO.NX.Management.Tools.Registry
 			}
 
 			String[] regSubKeyName = regKey.GetSubKeyNames();
+			regKey.Close();
 
 			return regSubKeyName;
 		}
@@ -278,14 +283,14 @@ namespace PRIDARO.NX.Management.Tools.Registry
 
 			// Throws NullReferenceException if the service key exists but has no ImagePath.
 			string execPath = regKey.GetValue(IMAGE_PATH).ToString();
+			regKey.Close();
 			if (!string.IsNullOrEmpty(execPath))
 			{
 				if (execPath.StartsWith(@""""))
 				{
-					// Drops the first and last character, assuming a closing quote ends the
-					// string; e.g. "\"C:\\A\\b.exe\"" becomes C:\A\b.exe. If arguments follow the
-					// closing quote, the result still keeps them.
-					execPath = execPath.Substring(1, execPath.Length - 2);
+					// Takes the text between the quotes; e.g. "\"C:\\A\\b.exe\" -k" becomes
+					// C:\A\b.exe, and arguments after the closing quote are dropped.
+					execPath = execPath.Split('"')[1];
 				}
 			}
 			return execPath;
