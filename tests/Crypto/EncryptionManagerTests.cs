@@ -51,7 +51,8 @@ namespace NX.Tests.Crypto
 				string cipher = EncryptionManager.EncryptFile(input, enc, SecretPattern.RMEncFile);
 				Assert.Equal(cipher, File.ReadAllText(enc));
 				Assert.Equal(Plain, EncryptionManager.DecryptFile(enc, dec, SecretPattern.RMEncFile));
-				Assert.Equal(Plain, File.ReadAllText(dec));
+				// 復号化したファイルは入力と同じ Shift-JIS
+				Assert.Equal(File.ReadAllBytes(input), File.ReadAllBytes(dec));
 
 				// 出力ファイルが空: 暗号化は入力を上書きし、復号化は何も書かない
 				cipher = EncryptionManager.EncryptFile(input, "");

@@ -151,9 +151,10 @@ namespace PRIDARO.NX.Management.Tools.Encryption
             string data = File.ReadAllText(inFile);
             string decryptedData = Decrypt(data, pattern);
             // When outFile is empty, nothing is written and the plaintext is only returned, so the
-            // input file is never overwritten.
+            // input file is never overwritten. The plaintext is written in Shift-JIS, the encoding
+            // EncryptFile reads it in.
             if (!string.IsNullOrEmpty(outFile))
-                File.WriteAllText(string.IsNullOrEmpty(outFile) ? inFile : outFile, decryptedData);
+                File.WriteAllText(string.IsNullOrEmpty(outFile) ? inFile : outFile, decryptedData, Encoding.GetEncoding("shift-jis"));
             return decryptedData;
         }
         #endregion

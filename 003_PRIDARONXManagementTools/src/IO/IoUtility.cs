@@ -127,15 +127,15 @@ namespace PRIDARO.NX.Management.Tools.IO
                 case PermissionSetPnt.STE_FOLDER_AND_SUBFOLDER_AND_FIL:
                     inheFlags = System.Security.AccessControl.InheritanceFlags.ContainerInherit |
                                 System.Security.AccessControl.InheritanceFlags.ObjectInherit;
-                    proFlags = System.Security.AccessControl.PropagationFlags.NoPropagateInherit;
+                    proFlags = System.Security.AccessControl.PropagationFlags.None;
                     break;
                 case PermissionSetPnt.STE_FOLDER_AND_SUBFOLDER:
                     inheFlags = System.Security.AccessControl.InheritanceFlags.ContainerInherit;
-                    proFlags = System.Security.AccessControl.PropagationFlags.NoPropagateInherit;
+                    proFlags = System.Security.AccessControl.PropagationFlags.None;
                     break;
                 case PermissionSetPnt.STE_FOLDER_AND_FIL:
                     inheFlags = System.Security.AccessControl.InheritanceFlags.ObjectInherit;
-                    proFlags = System.Security.AccessControl.PropagationFlags.NoPropagateInherit;
+                    proFlags = System.Security.AccessControl.PropagationFlags.None;
                     break;
                 case PermissionSetPnt.SUBFOLDER_AND_FIL:
                     inheFlags = System.Security.AccessControl.InheritanceFlags.ContainerInherit |
@@ -207,6 +207,7 @@ namespace PRIDARO.NX.Management.Tools.IO
             p.StartInfo.UseShellExecute = false;
             p.Start();
             p.WaitForExit(60 * 1000);
+            p.Close();
         }
 
         /// <summary>
@@ -238,7 +239,7 @@ namespace PRIDARO.NX.Management.Tools.IO
 
             if ((File.GetAttributes(dirPath) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
             {
-                File.SetAttributes(dirPath, FileAttributes.Normal);
+                File.SetAttributes(dirPath, File.GetAttributes(dirPath) & ~FileAttributes.ReadOnly);
             }
 
             string[] fList = Directory.GetFiles(dirPath);
@@ -246,7 +247,7 @@ namespace PRIDARO.NX.Management.Tools.IO
             {
                 if ((File.GetAttributes(fList[i]) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
                 {
-                    File.SetAttributes(fList[i], FileAttributes.Normal);
+                    File.SetAttributes(fList[i], File.GetAttributes(fList[i]) & ~FileAttributes.ReadOnly);
                 }
             }
 
@@ -390,16 +391,18 @@ namespace PRIDARO.NX.Management.Tools.IO
             des.Key = ResizeBytesArray(secretKey, des.Key.Length);
             des.IV = ResizeBytesArray(secretKey, des.IV.Length);
 
-            FileStream fs = new FileStream(sourceFileName, FileMode.Open, FileAccess.Read);
-            ICryptoTransform desdecrypt = des.CreateDecryptor();
-            CryptoStream cs = new CryptoStream(fs, desdecrypt, CryptoStreamMode.Read);
-            StreamReader sr = new StreamReader(cs, enc);
-            decStr = sr.ReadToEnd();
+            using (FileStream fs = new FileStream(sourceFileName, FileMode.Open, FileAccess.Read))
+            {
+                ICryptoTransform desdecrypt = des.CreateDecryptor();
+                CryptoStream cs = new CryptoStream(fs, desdecrypt, CryptoStreamMode.Read);
+                StreamReader sr = new StreamReader(cs, enc);
+                decStr = sr.ReadToEnd();
 
-            // クローズ処理
-            sr.Close();
-            cs.Close();
-            fs.Close();
+                // クローズ処理（鍵が違い復号に失敗した場合もファイルは using で閉じる）
+                sr.Close();
+                cs.Close();
+                fs.Close();
+            }
             return decStr;
         }
 
