@@ -24,7 +24,7 @@ namespace Microsoft.Web.Administration
     /// <summary>
     /// サイトの一覧
     /// </summary>
-    public sealed class SiteCollection
+    public sealed class SiteCollection : IEnumerable<Site>
     {
         private readonly ServerManager manager;
         private readonly XElement sites;
@@ -83,6 +83,19 @@ namespace Microsoft.Web.Administration
                 last.AddAfterSelf(site);
             }
             return new Site(manager, site);
+        }
+
+        /// <summary>
+        /// サイトを順に返します。
+        /// </summary>
+        public IEnumerator<Site> GetEnumerator()
+        {
+            return sites.Elements("site").Select(e => new Site(manager, e)).ToList().GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
     }
 

@@ -85,6 +85,21 @@ namespace System.ServiceProcess
         /// <param name="desiredStatus">待機する状態。</param>
         public void WaitForStatus(ServiceControllerStatus desiredStatus)
         {
+            WaitForStatus(desiredStatus, DateTime.MaxValue);
+        }
+
+        /// <summary>
+        /// サービスが指定の状態になるまで、指定の時間だけ待機する。
+        /// </summary>
+        /// <param name="desiredStatus">待機する状態。</param>
+        /// <param name="timeout">待機する時間。過ぎると TimeoutException。</param>
+        public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout)
+        {
+            WaitForStatus(desiredStatus, DateTime.UtcNow + timeout);
+        }
+
+        private void WaitForStatus(ServiceControllerStatus desiredStatus, DateTime until)
+        {
             while (true)
             {
                 lock (fileLock)
@@ -94,6 +109,10 @@ namespace System.ServiceProcess
                 if (status == desiredStatus)
                 {
                     return;
+                }
+                if (DateTime.UtcNow >= until)
+                {
+                    throw new TimeoutException("サービス " + serviceName + " が " + desiredStatus + " になりません（状態: " + status + "）。");
                 }
                 Thread.Sleep(250);
             }

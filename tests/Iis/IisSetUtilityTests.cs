@@ -67,8 +67,17 @@ namespace NX.Tests.Iis
 		}
 
 		[Fact]
-		public void DeleteVirtualDirectory_RemovesPoolOnlyWhenNoApplicationOfTheSiteUsesIt()
+		public void DeleteVirtualDirectory_RemovesPoolOnlyWhenNoApplicationUsesIt()
 		{
+			// /admin and its pool, not /nxadmin and SharedPool whose names they end
+			IisSetUtility.CreateVirtualDirectory(Site, "admin", "admin", Path.Combine(folder, "admin"));
+			IisSetUtility.CreateApplicationPool("AdminSharedPool");
+			IisSetUtility.AssignApplicationPoolSite(Site, "admin", "AdminSharedPool");
+			IisSetUtility.DeleteVirtualDirectory(Site, "admin");
+			// StaticPool is still used by Intranet/static
+			IisSetUtility.CreateVirtualDirectory(Site, "static", "static", Path.Combine(folder, "static"));
+			IisSetUtility.AssignApplicationPoolSite(Site, "static", "StaticPool");
+			IisSetUtility.DeleteVirtualDirectory(Site, "static");
 			// SharedPool is still used by /nx
 			IisSetUtility.DeleteVirtualDirectory(Site, "nxadmin");
 			IisSetUtility.DeleteVirtualDirectory(Site, "legacy");
@@ -78,9 +87,9 @@ namespace NX.Tests.Iis
 			var pools = Config().Descendants("applicationPools").Single().Elements("add").Select(e => (string)e.Attribute("name"));
 			Assert.Equal(new[] { "DefaultAppPool", "SharedPool", "StaticPool" }, pools);
 
-			// no application matches: RemoveAt throws and nothing is written
+			// no application matches: nothing is written
 			string before = File.ReadAllText(configPath);
-			Assert.Throws<ArgumentOutOfRangeException>(() => IisSetUtility.DeleteVirtualDirectory(Site, "missing"));
+			Assert.Throws<InvalidOperationException>(() => IisSetUtility.DeleteVirtualDirectory(Site, "missing"));
 			Assert.Equal(before, File.ReadAllText(configPath));
 		}
 
@@ -103,6 +112,16 @@ namespace NX.Tests.Iis
 				Assert.Equal(ObjectState.Started, mgr.ApplicationPools["SharedPool"].State);
 			}
 			Assert.Throws<InvalidOperationException>(() => IisSetUtility.ApplicationStop(Site, ""));
+			// /admin's own pool, not that of /nxadmin
+			IisSetUtility.CreateVirtualDirectory(Site, "admin", "admin", Path.Combine(folder, "admin"));
+			IisSetUtility.CreateApplicationPool("AdminPool");
+			IisSetUtility.AssignApplicationPoolSite(Site, "admin", "AdminPool");
+			IisSetUtility.ApplicationStop(Site, "admin");
+			using (var mgr = new ServerManager())
+			{
+				Assert.Equal(ObjectState.Stopped, mgr.ApplicationPools["AdminPool"].State);
+				Assert.Equal(ObjectState.Started, mgr.ApplicationPools["SharedPool"].State);
+			}
 
 			// only a v2.0 pool moves to v4.0; a pool without managed code stays as it is
 			IisSetUtility.ChangeApplicationPoolRuntimeVersion4(Site, "legacy");
@@ -126,7 +145,7 @@ namespace NX.Tests.Iis
 
 			var maps = XDocument.Load(Path.Combine(app, "web.config")).Descendants("mimeMap")
 				.Select(e => (string)e.Attribute("fileExtension") + "=" + (string)e.Attribute("mimeType"));
-			Assert.Equal(new[] { ".json=application/json", ".JSON=text/json" }, maps);
+			Assert.Equal(new[] { ".json=application/json" }, maps);
 		}
 
 		[Fact]
@@ -160,7 +179,7 @@ namespace NX.Tests.Iis
 		}
 
 		[Fact]
-		public void Ssl_OnlyFlagEightCounts_AndLocationsRemovedByName()
+		public void Ssl_FlagEightCounts_AndLocationsRemovedByName()
 		{
 			Assert.False(IisSetUtility.CheckSSL(Site + "/nx"));
 			// /legacy follows the site's sslFlags="Ssl"
@@ -168,15 +187,15 @@ namespace NX.Tests.Iis
 			IisSetUtility.SetSSL(Site, false);
 			Assert.False(IisSetUtility.CheckSSL(Site + "/legacy"));
 			// 264 = SSL required plus a client-certificate bit
-			Assert.False(IisSetUtility.CheckSSL(Site + "/nxadmin"));
+			Assert.True(IisSetUtility.CheckSSL(Site + "/nxadmin"));
 			IisSetUtility.SetSSL(Site + "/nx", true);
 			Assert.True(IisSetUtility.CheckSSL(Site + "/nx"));
 			IisSetUtility.SetSSL(Site + "/nx", false);
 			Assert.False(IisSetUtility.CheckSSL(Site + "/nx"));
 
-			// "Default Web Site/nx" is contained in ".../nxadmin" as well
+			// "Default Web Site/nx" is contained in ".../nxadmin" as well, which stays
 			IisSetUtility.DeleteAppHostLocation(Site, "nx");
-			Assert.Equal(new[] { Site, Site + "/legacy" }, Config().Elements("location").Select(e => (string)e.Attribute("path")));
+			Assert.Equal(new[] { Site, Site + "/nxadmin", Site + "/legacy" }, Config().Elements("location").Select(e => (string)e.Attribute("path")));
 		}
 
 		[Fact]
@@ -196,7 +215,7 @@ namespace NX.Tests.Iis
 			Assert.Equal("", IisSetUtility.GetSiteName("9"));
 
 			Assert.Equal("", IisSetUtility.VirtualNameCheck(Site, "http://localhost/docs/newapp"));
-			Assert.Equal("仮想ディレクトリが存在します。", IisSetUtility.VirtualNameCheck(Site, "http://localhost/docs/nx/"));
+			Assert.Equal("仮想ディレクトリが存在します。", IisSetUtility.VirtualNameCheck(Site, "http://localhost/nx/"));
 			Assert.Equal("指定された none ディレクトリが存在しません。", IisSetUtility.VirtualNameCheck(Site, "http://localhost/none/newapp"));
 		}
 

@@ -100,24 +100,27 @@ namespace PRIDARO.NX.Management.Tools.Iis
                 // ------ 仮想ディレクトリ削除 ------
                 foreach (var app in site.Applications)
                 {
-                    if (app.Path.EndsWith(applicationPath))
+                    if (string.Equals(app.Path, "/" + applicationPath, StringComparison.OrdinalIgnoreCase))
                     {
                         defaultAppPoolName = app.ApplicationPoolName;
                         break;
                     }
                     index++;
                 }
-                // The scan stops at the first application whose path ends with applicationPath, so
-                // "/app" also matches "/myapp". If nothing matches, index equals the collection
-                // count and RemoveAt throws.
+                // The application is found by its whole path, "/" + applicationPath, so "/app" does
+                // not match "/myapp". If nothing matches, nothing is removed.
+                if (index == site.Applications.Count())
+                {
+                    throw new InvalidOperationException(siteName + " にアプリケーション " + applicationPath + " が存在しません。");
+                }
                 site.Applications.RemoveAt(index);
 
 
                 // ------ アプリケーションプール削除 ------
                 bool flg = false;
                 // This loop runs after the removal, so the application just deleted is not counted
-                // as a user of its pool.
-                foreach (var app in site.Applications)
+                // as a user of its pool. The applications of every site are checked.
+                foreach (var app in mgr.Sites.SelectMany(s => s.Applications))
                 {
                     if (app.ApplicationPoolName == defaultAppPoolName)
                     {
@@ -126,17 +129,15 @@ namespace PRIDARO.NX.Management.Tools.Iis
                     }
                 }
 
-                // The pool is deleted only when no application left in this site uses it.
-                // Applications in other sites are not checked.
+                // The pool is deleted only when no application left in any site uses it.
                 if (flg == false)
                 {
                     int apIndex = 0;
                     foreach (var ap in mgr.ApplicationPools)
                     {
-                        // This is a suffix test, not an equality test, so a pool whose name ends
-                        // another pool's name can match first. If no pool matches, apIndex equals
+                        // The pool is found by its whole name. If no pool matches, apIndex equals
                         // the count and RemoveAt throws.
-                        if (defaultAppPoolName.EndsWith(ap.Name))
+                        if (ap.Name == defaultAppPoolName)
                         {
                             break;
                         }
@@ -179,6 +180,7 @@ namespace PRIDARO.NX.Management.Tools.Iis
             // The wait is capped at 10 seconds, and its result is ignored. A slow backup is then
             // judged only by whether the directory below exists.
             proce.WaitForExit(10 * 1000);
+            proce.Close();
 
             string directoryPath = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System),
                                                         "inetsrv"), "backup"), key);
@@ -249,9 +251,9 @@ namespace PRIDARO.NX.Management.Tools.Iis
 
                 foreach (ConfigurationElement mimeMap in mimeMaps)
                 {
-                    // The extension comparison is ordinal and case-sensitive, so ".PDF" and ".pdf"
-                    // are treated as different entries.
-                    if (mimeMap[FILE_EXTENSION].ToString().Equals(fileExtension))
+                    // The extension comparison ignores case, as IIS does, so ".PDF" and ".pdf" are
+                    // the same entry.
+                    if (mimeMap[FILE_EXTENSION].ToString().Equals(fileExtension, StringComparison.OrdinalIgnoreCase))
                     {
                         // MimeType登録済みの場合は何もしない
                         return;
@@ -396,9 +398,9 @@ namespace PRIDARO.NX.Management.Tools.Iis
 
                 foreach (string locacationPath in locationPaths)
                 {
-                    // Contains does a substring match, so "Site/app" also removes "Site/app2" and
-                    // "Site/application".
-                    if (locacationPath.Contains(virtualPath))
+                    // The application's own location and those below it are removed; "Site/app"
+                    // leaves "Site/app2" and "Site/application".
+                    if (locacationPath == virtualPath || locacationPath.StartsWith(virtualPath + "/", StringComparison.Ordinal))
                     {
                         config.RemoveLocationPath(locacationPath);
                     }
@@ -470,7 +472,7 @@ namespace PRIDARO.NX.Management.Tools.Iis
                 {
                     for (int count = 0; count < application.VirtualDirectories.Count; count++)
                     {
-                        if (application.VirtualDirectories[count].Path.Contains(virtualDirectoryPath))
+                        if (string.Equals(application.VirtualDirectories[count].Path, "/" + virtualDirectoryPath, StringComparison.OrdinalIgnoreCase))
                         {
                             existFlg = true;
                             break;
@@ -512,17 +514,18 @@ namespace PRIDARO.NX.Management.Tools.Iis
         {
             List<string> phisicalFilePathList = new List<string>();
 
-            // This ServerManager is never disposed, unlike the others in this class.
-            ServerManager mgr = new ServerManager();
-            Site site = mgr.Sites[siteName];
-
-            foreach (Application application in site.Applications)
+            using (ServerManager mgr = new ServerManager())
             {
-                if (application.VirtualDirectories.Count > 0)
+                Site site = mgr.Sites[siteName];
+
+                foreach (Application application in site.Applications)
                 {
-                    foreach (VirtualDirectory virtualDirectory in application.VirtualDirectories)
+                    if (application.VirtualDirectories.Count > 0)
                     {
-                        phisicalFilePathList.Add(virtualDirectory.PhysicalPath);
+                        foreach (VirtualDirectory virtualDirectory in application.VirtualDirectories)
+                        {
+                            phisicalFilePathList.Add(virtualDirectory.PhysicalPath);
+                        }
                     }
                 }
             }
@@ -665,13 +668,14 @@ namespace PRIDARO.NX.Management.Tools.Iis
 
                 for (int count = 0; count < urlList.Length; count++)
                 {
-                    // Only the last segment is checked for child virtual directories. Earlier
-                    // segments must exist as virtual directories of the root application, found by
-                    // substring match.
+                    // Each segment is checked with the path up to it, e.g. "docs/new" for the last
+                    // segment of http://host/docs/new. The last path must not be an application yet;
+                    // earlier paths must exist as virtual directories of the root application.
+                    string urlPath = string.Join("/", urlList, 0, count + 1);
                     if (count == urlList.Length - 1)
                     {
                         //URLが最終文字になったら仮想ディレクトリを確認
-                        List<string> virtualdirNamelist = IisSetUtility.GetVirtualDirInfo(siteName, urlList[count]);
+                        List<string> virtualdirNamelist = IisSetUtility.GetVirtualDirInfo(siteName, urlPath);
                         if (virtualdirNamelist.Count != 0)
                         {
                             // An empty result means the check passed. Any text returned is the
@@ -682,7 +686,7 @@ namespace PRIDARO.NX.Management.Tools.Iis
                     else
                     {
                         //存在確認
-                        bool i = IisSetUtility.GetVirtualDirPathInfo(siteName, urlList[count]);
+                        bool i = IisSetUtility.GetVirtualDirPathInfo(siteName, urlPath);
                         if (i == false)
                         {
                             result = "指定された " + urlList[count] + " ディレクトリが存在しません。";
@@ -706,9 +710,9 @@ namespace PRIDARO.NX.Management.Tools.Iis
             {
                 string loc = location;
                 int sslflags = Convert.ToInt32(mgr.GetApplicationHostConfiguration().GetSection(SECURITY_ACCESS, loc)[SECURITY_SSLFLAGS]);
-                // Only an exact value of 8 counts as SSL required. Combined flags, such as 8 plus
-                // client-certificate bits, return false.
-                if (sslflags == SSLFLAGS_SSL)
+                // SSL is required when the bit 8 is set, also together with client-certificate or
+                // 128-bit flags.
+                if ((sslflags & SSLFLAGS_SSL) == SSLFLAGS_SSL)
                 {
                     ret = true;
                 }
@@ -729,15 +733,15 @@ namespace PRIDARO.NX.Management.Tools.Iis
                 string loc = location;
                 var config = mgr.GetApplicationHostConfiguration();
                 var section = config.GetSection(SECURITY_ACCESS, loc);
+                // Only the bit 8 is switched; the other SSL flag bits stay as they are.
+                int sslflags = Convert.ToInt32(section[SECURITY_SSLFLAGS]);
                 if (enableFlg)
                 {
-                    // This overwrites the whole flag value, so any other SSL flag bits are
-                    // cleared.
-                    section[SECURITY_SSLFLAGS] = SSLFLAGS_SSL;
+                    section[SECURITY_SSLFLAGS] = sslflags | SSLFLAGS_SSL;
                 }
                 else
                 {
-                    section[SECURITY_SSLFLAGS] = SSLFLAGS_NONE;
+                    section[SECURITY_SSLFLAGS] = sslflags & ~SSLFLAGS_SSL;
                 }
                 mgr.CommitChanges();
             }
@@ -765,7 +769,8 @@ namespace PRIDARO.NX.Management.Tools.Iis
         {
             ServiceController service = GetServiceController("W3SVC");
             service.Start();
-            service.WaitForStatus(ServiceControllerStatus.Running);
+            // 起動に失敗して停止に戻った場合も待ち続けないよう、30秒で打ち切る（TimeoutException）
+            service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
         }
 
         private static ServiceController GetServiceController(string name)
@@ -865,9 +870,12 @@ namespace PRIDARO.NX.Management.Tools.Iis
             using (ServerManager mgr = new ServerManager())
             {
                 string poolName = GetApplicationPoolName(siteName, applicationPath);
-                // An empty or unknown pool name gives a null appPool and a NullReferenceException
-                // on the next line.
                 ApplicationPool appPool = mgr.ApplicationPools[poolName];
+                // An empty or unknown pool name gives no pool.
+                if (appPool == null)
+                {
+                    throw new InvalidOperationException(siteName + " のアプリケーションプール名が取得できません。");
+                }
 
                 // Only v2.0 pools are moved to v4.0. Other versions, including "No Managed Code",
                 // are left as they are.
@@ -894,9 +902,8 @@ namespace PRIDARO.NX.Management.Tools.Iis
                 // ------ アプリケーションプール名取得 ------
                 foreach (var app in mgr.Sites[siteName].Applications)
                 {
-                    // This uses the same suffix match as DeleteVirtualDirectory, so the first
-                    // application whose path ends with applicationPath wins.
-                    if (app.Path.EndsWith(applicationPath))
+                    // The application is found by its whole path, as in DeleteVirtualDirectory.
+                    if (string.Equals(app.Path, "/" + applicationPath, StringComparison.OrdinalIgnoreCase))
                     {
                         pollName = app.ApplicationPoolName;
                         break;
@@ -979,7 +986,8 @@ namespace PRIDARO.NX.Management.Tools.Iis
         {
             ServiceController service = GetServiceController(name);
             service.Start();
-            service.WaitForStatus(ServiceControllerStatus.Running);
+            // 起動に失敗して停止に戻った場合も待ち続けないよう、30秒で打ち切る（TimeoutException）
+            service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
         }
 
         // サービス情報取得
@@ -1008,8 +1016,14 @@ namespace PRIDARO.NX.Management.Tools.Iis
             proc.StartInfo.UseShellExecute = false;
 
             proc.Start();
-            // The exit code is not checked, so a failed install passes silently.
             proc.WaitForExit();
+            // installutil の終了コードが 0 以外なら登録に失敗している
+            int exitCode = proc.ExitCode;
+            proc.Close();
+            if (exitCode != 0)
+            {
+                throw new InvalidOperationException("サービス " + path + " を登録できません。");
+            }
         }
 
         //サービスを削除
@@ -1026,6 +1040,13 @@ namespace PRIDARO.NX.Management.Tools.Iis
 
             proc.Start();
             proc.WaitForExit();
+            // installutil の終了コードが 0 以外なら削除に失敗している
+            int exitCode = proc.ExitCode;
+            proc.Close();
+            if (exitCode != 0)
+            {
+                throw new InvalidOperationException("サービス " + name + " を削除できません。");
+            }
         }
     }
 }
