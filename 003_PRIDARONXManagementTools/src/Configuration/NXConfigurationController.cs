@@ -48,7 +48,7 @@ namespace PRIDARO.NX.Management.Tools.Configuration
                 config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
 
                 // セクションが見つからないと、キャストエラーになるため検証。
-                config.Sections.Cast<ConfigurationSection>().Select(sec => sec.SectionInformation.Name);
+                config.Sections.Cast<ConfigurationSection>().Select(sec => sec.SectionInformation.Name).ToList();
             }
             catch (Exception ex)
             {

@@ -61,8 +61,10 @@ namespace PRIDARO.NX.Management.Tools.Security
 					if (DuplicateToken(token, (Int32)SecurityImpersonationLevel.Impersonation, ref tokenDuplicate) != 0)
 					{
 
-						WindowsIdentity windowsIdentity = new WindowsIdentity(tokenDuplicate);
-						impersonationContext = windowsIdentity.Impersonate();
+						using (WindowsIdentity windowsIdentity = new WindowsIdentity(tokenDuplicate))
+						{
+							impersonationContext = windowsIdentity.Impersonate();
+						}
 
 						if (impersonationContext != null)
 						{
