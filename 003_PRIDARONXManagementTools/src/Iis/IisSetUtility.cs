@@ -108,7 +108,7 @@ namespace PRIDARO.NX.Management.Tools.Iis
                     index++;
                 }
                 // The application is found by its whole path, "/" + applicationPath, so "/app" does
-                // not match "/myapp". If nothing matches, nothing is removed.
+                // not match "/myapp". If nothing matches, it throws before anything is removed.
                 if (index == site.Applications.Count())
                 {
                     throw new InvalidOperationException(siteName + " にアプリケーション " + applicationPath + " が存在しません。");
