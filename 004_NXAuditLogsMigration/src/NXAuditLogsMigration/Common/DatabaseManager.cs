@@ -192,9 +192,9 @@ namespace NXAuditLogsMigration.Common
         public static int Exist_Check_Table(IDbConnection connection, int databaseFlag)
         {
             //Oracle時のチェック対象のテーブル名
-            string tableServer = "'CMAUTLOG', 'CMPAGLOG', 'CMCOMLOG'";
+            string tableOracle = "'CMAUTLOG', 'CMPAGLOG', 'CMCOMLOG'";
             //SQLServer時のチェック対象のテーブル名
-            string tableOracle = "OBJECT_ID('SSCM.CMAUTLOG'), OBJECT_ID('SSCM.CMPAGLOG'), OBJECT_ID('SSCM.CMCOMLOG')";
+            string tableServer = "OBJECT_ID('SSCM.CMAUTLOG'), OBJECT_ID('SSCM.CMPAGLOG'), OBJECT_ID('SSCM.CMCOMLOG')";
             string sql = string.Empty;
             //取得結果のテーブル名の列位置
             int colIndex = 1;
@@ -215,7 +215,7 @@ namespace NXAuditLogsMigration.Common
                     // ALL_TABLES.TABLE_NAME, whose second column (index 1) is the table name.
                     // ALL_TABLES lists every owner the user can see, so tables of the same name
                     // under other schemas also count toward the row total.
-                    returnValue = ExecuteQueryNonTransaction(databaseFlag, connection, String.Format(sql, tableServer), ref returnData);
+                    returnValue = ExecuteQueryNonTransaction(databaseFlag, connection, String.Format(sql, tableOracle), ref returnData);
                 }
                 else
                 {
@@ -224,7 +224,7 @@ namespace NXAuditLogsMigration.Common
                     // On SQL Server the list resolves each qualified name to an object id. A table
                     // that does not exist yields NULL, which matches no row. The name is the first
                     // column of sys.objects, hence index 0.
-                    returnValue = ExecuteQueryNonTransaction(databaseFlag, connection, String.Format(sql, tableOracle), ref returnData);
+                    returnValue = ExecuteQueryNonTransaction(databaseFlag, connection, String.Format(sql, tableServer), ref returnData);
                     colIndex = 0;
                 }
 
