@@ -706,9 +706,7 @@ namespace NXAuditLogsMigration.Common
             adapter.SelectCommand = (DbCommand)command;
 
             //データアダプタよりクエリを実行し、結果を引数データへ格納する
-            int returnValue = adapter.Fill(returnData);
-
-            return returnValue;
+            return adapter.Fill(returnData);
         }
         /// <summary>
         /// SQLを実行（トランザクションなし）
@@ -743,9 +741,7 @@ namespace NXAuditLogsMigration.Common
             adapter.SelectCommand = (DbCommand)command;
 
             //データアダプタよりクエリを実行し、結果を引数データへ格納する
-            int returnValue = adapter.Fill(returnData);
-
-            return returnValue;
+            return adapter.Fill(returnData);
         }
         /// <summary>
         /// 更新系データを挿入するクエリを実行する
@@ -843,8 +839,7 @@ namespace NXAuditLogsMigration.Common
             Message.Size = 0;
             command.Parameters.Add(Message);
             //コマンドの実行結果を返す
-            int ret = command.ExecuteNonQuery();
-            return ret;
+            return command.ExecuteNonQuery();
         }
         /// <summary>
         /// 更新系データを挿入するクエリを実行する
@@ -865,8 +860,7 @@ namespace NXAuditLogsMigration.Common
             command.CommandTimeout = timeout;
 
             //コマンドの実行結果を返す
-            int ret = command.ExecuteNonQuery();
-            return ret;
+            return command.ExecuteNonQuery();
         }
         /// <summary>
         /// SQL(非トランザクション)
