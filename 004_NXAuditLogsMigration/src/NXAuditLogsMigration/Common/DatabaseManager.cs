@@ -632,7 +632,7 @@ namespace NXAuditLogsMigration.Common
         /// <returns>DBプロバイダファクトリ</returns>
         private static DbProviderFactory GetDbProviderFactory(int databaseFlag)
         {
-            string typeDefs = "";
+            string providerInvariantName = "";
             //DataProviderで指定されている<system.data>タグを取得
             DbProviderFactories.GetFactoryClasses();
 
@@ -640,13 +640,13 @@ namespace NXAuditLogsMigration.Common
             // means Oracle.
             if (databaseFlag == (int)databaseFlg.SQLServer)
             {
-                typeDefs = "System.Data.SqlClient";
+                providerInvariantName = "System.Data.SqlClient";
             }
             else
             {
-                typeDefs = "Oracle.DataAccess.Client";
+                providerInvariantName = "Oracle.DataAccess.Client";
             }
-            return DbProviderFactories.GetFactory(typeDefs);
+            return DbProviderFactories.GetFactory(providerInvariantName);
         }
         /// <summary>
         /// SQL文字列リテラルに埋め込む値の単一引用符をエスケープする
