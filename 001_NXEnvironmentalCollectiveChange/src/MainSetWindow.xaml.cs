@@ -27,7 +27,7 @@ namespace NXEnvironmentalCollectiveChange
         private List<String> physicalPath = new List<String>();
         private List<String> systemConfigPaths = new List<string>();
         private List<String> clientInstallerPaths = new List<string>();
-        private string connectionString = String.Empty;
+        private string serverName = String.Empty;
         private int dbKind = 0;
         private bool isSystemConfigChange = false; // TextBox TxtbSystemConfig の値変更フラグ
 
@@ -211,12 +211,12 @@ namespace NXEnvironmentalCollectiveChange
                 if (this.TxtbSystemConfig.Text.Substring(this.TxtbSystemConfig.Text.Length - 1, 1) != "/")
                 {
                     sw.WriteLine("Domain：" + this.TxtbSystemConfig.Text + "/");
-                    SetUrlToSystemConfigration(systemConfigurationPath, this.TxtbSystemConfig.Text + "/");
+                    SetUrlToSystemConfiguration(systemConfigurationPath, this.TxtbSystemConfig.Text + "/");
                 }
                 else
                 {
                     sw.WriteLine("Domain：" + this.TxtbSystemConfig.Text);
-                    SetUrlToSystemConfigration(systemConfigurationPath, this.TxtbSystemConfig.Text);
+                    SetUrlToSystemConfiguration(systemConfigurationPath, this.TxtbSystemConfig.Text);
                 }
                 sw.WriteLine("成功");
 
@@ -225,7 +225,7 @@ namespace NXEnvironmentalCollectiveChange
                 sw.WriteLine("レジストリ更新");
                 sw.WriteLine("URL：" + baseUrl);
                 sw.WriteLine("VirtualDir：" + virtualName);
-                SetBaseUrlAndVirtualForlderNameToRegistry(baseUrl, virtualName);
+                SetBaseUrlAndVirtualFolderNameToRegistry(baseUrl, virtualName);
                 sw.WriteLine("成功");
 
                 // # データベース更新
@@ -241,7 +241,7 @@ namespace NXEnvironmentalCollectiveChange
                 var sec = new NXSecApi();
                 string myUserId = sec.UserPasswordDecrypt("");
                 string myUserPassword = sec.UserPasswordDecrypt("");
-                DatabaseManager.OpenConnection(ref conn, this.dbKind, this.connectionString, myUserId, myUserPassword);
+                DatabaseManager.OpenConnection(ref conn, this.dbKind, this.serverName, myUserId, myUserPassword);
                 DatabaseManager.BeginTransaction(conn, ref trans);
                 //CMINIMST CMINHMST テーブル更新
                 if (this.LvwInfoList.SelectedItem != null)
@@ -303,10 +303,10 @@ namespace NXEnvironmentalCollectiveChange
                 // # クライアントインストーラ、サーバコントル更新用ホスト名の更新
                 sw.WriteLine();
                 sw.WriteLine("QualeVex.ServerApplicationConfiguration.config更新：");
-                string configrationFile = clientInstallerPath.Replace(Path.GetFileName(clientInstallerPath), Path.Combine("config", "QualeVex.ServerApplicationConfiguration.config"));
-                sw.WriteLine("Path：" + configrationFile);
+                string configurationFile = clientInstallerPath.Replace(Path.GetFileName(clientInstallerPath), Path.Combine("config", "QualeVex.ServerApplicationConfiguration.config"));
+                sw.WriteLine("Path：" + configurationFile);
                 sw.WriteLine("Host：" + hostName);
-                this.UpdateServerApplicationConfig(configrationFile, hostName);
+                this.UpdateServerApplicationConfig(configurationFile, hostName);
                 sw.WriteLine("成功");
 
                 sw.WriteLine();
@@ -428,12 +428,12 @@ namespace NXEnvironmentalCollectiveChange
         /// <summary>
         /// SystemConfigurationに保存されているURLの情報を取得します。
         /// </summary>
-        /// <param name="configrationFilePath"></param>
+        /// <param name="configurationFilePath"></param>
         /// <returns></returns>
-        private string GetUrlFromSystemConfiguration(string configrationFilePath)
+        private string GetUrlFromSystemConfiguration(string configurationFilePath)
         {
             string url = string.Empty;
-            var xmlDocElement = XElement.Load(configrationFilePath);
+            var xmlDocElement = XElement.Load(configurationFilePath);
             var elementSelect = from elementservices in xmlDocElement.Elements("services")
                                 select new
                                 {
@@ -449,17 +449,17 @@ namespace NXEnvironmentalCollectiveChange
         /// <summary>
         /// SystemConfigurationに指定されているURLの情報を指定URLに更新します
         /// </summary>
-        /// <param name="configrationFilePath"></param>
+        /// <param name="configurationFilePath"></param>
         /// <param name="domain"></param>
-        private void SetUrlToSystemConfigration(string configrationFilePath, string domain)
+        private void SetUrlToSystemConfiguration(string configurationFilePath, string domain)
         {
             string url = string.Empty;
-            var xmlDocElement = XElement.Load(configrationFilePath);
+            var xmlDocElement = XElement.Load(configurationFilePath);
             var elementSelect = from elementservices in xmlDocElement.Elements("services")
                                 select elementservices;
             var serviceElement = elementSelect.First();
             serviceElement.Attribute("Domain").Value = domain;
-            xmlDocElement.Save(configrationFilePath);
+            xmlDocElement.Save(configurationFilePath);
         }
         /// <summary>
         /// QualeVex-NXのEntryIDをレジストリから取得する
@@ -467,11 +467,11 @@ namespace NXEnvironmentalCollectiveChange
         private void GetEntryIDAndUrlFromRegistry()
         {
 
-            var installSiteKyes = ServerRegistry.GetQualeVexKeys();
+            var installSiteKeys = ServerRegistry.GetQualeVexKeys();
 
-            for (int num = 0; num < installSiteKyes.Length; num++)
+            for (int num = 0; num < installSiteKeys.Length; num++)
             {
-                var serverRegistry = new ServerRegistry(installSiteKyes[num]);
+                var serverRegistry = new ServerRegistry(installSiteKeys[num]);
                 var tempUrl = (serverRegistry.ServerUrl + serverRegistry.VirtualName);
 
                 if (this.TxtbSystemConfig.Text.ToUpper() == tempUrl.ToUpper())
@@ -487,22 +487,22 @@ namespace NXEnvironmentalCollectiveChange
         /// レジストリに保存されているベースURL及び仮想フォルダ名を更新する
         /// </summary>
         /// <param name="baseUrl"></param>
-        /// <param name="virtualForlderName"></param>
-        private void SetBaseUrlAndVirtualForlderNameToRegistry(string baseUrl, string virtualForlderName)
+        /// <param name="virtualFolderName"></param>
+        private void SetBaseUrlAndVirtualFolderNameToRegistry(string baseUrl, string virtualFolderName)
         {
 
-            var installSiteKyes = ServerRegistry.GetQualeVexKeys();
+            var installSiteKeys = ServerRegistry.GetQualeVexKeys();
 
             bool isRegisted = false;
 
-            for (int num = 0; num < installSiteKyes.Length; num++)
+            for (int num = 0; num < installSiteKeys.Length; num++)
             {
-                var serverRegistry = new ServerRegistry(installSiteKyes[num]);
+                var serverRegistry = new ServerRegistry(installSiteKeys[num]);
 
                 if (this.textBoxRegEntryID.Text == serverRegistry.EntryID)
                 {
                     serverRegistry.ServerUrl = baseUrl;
-                    serverRegistry.VirtualName = virtualForlderName;
+                    serverRegistry.VirtualName = virtualFolderName;
                     serverRegistry.SetRegistry();
                     isRegisted = true;
                 }
@@ -675,12 +675,12 @@ namespace NXEnvironmentalCollectiveChange
         /// <summary>
         /// データベースの種別と接続文字列を取得する
         /// </summary>
-        /// <param name="configrationFilePath"></param>
+        /// <param name="configurationFilePath"></param>
         /// <param name="databaseType"></param>
-        /// <param name="connectionString"></param>
-        private void GetDatabaseTypeAndConnectonStringFromServerConfigration(string configrationFilePath, out string databaseType, out string connectionString)
+        /// <param name="serverName"></param>
+        private void GetDatabaseTypeAndServerNameFromServerConfiguration(string configurationFilePath, out string databaseType, out string serverName)
         {
-            var xmlDocElement = XElement.Load(configrationFilePath);
+            var xmlDocElement = XElement.Load(configurationFilePath);
             string type = xmlDocElement.Elements("database")
                 .Elements("connections")
                 .Elements("add")
@@ -700,7 +700,7 @@ namespace NXEnvironmentalCollectiveChange
             stTempConnectionString = connectionArray[0];
 
             databaseType = type;
-            connectionString = stTempConnectionString;
+            serverName = stTempConnectionString;
         }
 
         /// <summary>
@@ -714,7 +714,7 @@ namespace NXEnvironmentalCollectiveChange
             string myUserId = sec.UserPasswordDecrypt("");
             string myUserPassword = sec.UserPasswordDecrypt("");
 
-            DatabaseManager.OpenConnection(ref conn, this.dbKind, this.connectionString, myUserId, myUserPassword);
+            DatabaseManager.OpenConnection(ref conn, this.dbKind, this.serverName, myUserId, myUserPassword);
             try
             {
                 DataTable tableCMINIMST = CMIniMstDL.FillChoiceColumnsByPrimaryKey(conn, this.dbKind, this.textBoxRegEntryID.Text);
@@ -775,11 +775,11 @@ namespace NXEnvironmentalCollectiveChange
 
                 // configファイルを読み込む準備
                 string stDatabaseType = string.Empty;
-                string stConfigrationPath = string.Empty;
-                stConfigrationPath = physicalPath[CombSite.SelectedIndex] + @"config\QualeVex.ServerConfiguration.config";
+                string stConfigurationPath = string.Empty;
+                stConfigurationPath = physicalPath[CombSite.SelectedIndex] + @"config\QualeVex.ServerConfiguration.config";
 
                 //データベース情報を取得して表示する
-                this.GetDatabaseTypeAndConnectonStringFromServerConfigration(stConfigrationPath, out stDatabaseType, out this.connectionString);
+                this.GetDatabaseTypeAndServerNameFromServerConfiguration(stConfigurationPath, out stDatabaseType, out this.serverName);
 
                 //データベース種別を判定する
                 if (stDatabaseType.Contains("Oracle"))
