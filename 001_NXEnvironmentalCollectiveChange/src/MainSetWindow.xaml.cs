@@ -169,7 +169,7 @@ namespace NXEnvironmentalCollectiveChange
                 string virtualName = virtualPaths[virtualPaths.Length - 1];
                 string virtualBasePath = string.Empty;
                 string baseUrl = string.Empty;
-                string hostName2 = string.Empty;
+                string databaseHostName = string.Empty;
                 for (int i = 0; i < virtualPaths.Length - 1; i++)
                 {
                     virtualBasePath = virtualBasePath + virtualPaths[i] + "/";
@@ -177,22 +177,22 @@ namespace NXEnvironmentalCollectiveChange
                 if (virtualBasePath == string.Empty)
                 {
                     baseUrl = protocol + "://" + hostName + "/";
-                    hostName2 = hostName;
+                    databaseHostName = hostName;
                 }
                 else
                 {
                     baseUrl = protocol + "://" + hostName + "/" + virtualBasePath;
-                    hostName2 = hostName + "/" + virtualBasePath.Substring(0, virtualBasePath.Length - 1);
+                    databaseHostName = hostName + "/" + virtualBasePath.Substring(0, virtualBasePath.Length - 1);
                 }
-                if (hostName2.IndexOf(":", 0) > 0)
+                if (databaseHostName.IndexOf(":", 0) > 0)
                 {
-                    if (hostName2.IndexOf("/", 0) > 0)
+                    if (databaseHostName.IndexOf("/", 0) > 0)
                     {
-                        hostName2 = hostName2.Remove(hostName2.IndexOf(":", 0), hostName2.IndexOf("/", 0) - hostName2.IndexOf(":", 0));
+                        databaseHostName = databaseHostName.Remove(databaseHostName.IndexOf(":", 0), databaseHostName.IndexOf("/", 0) - databaseHostName.IndexOf(":", 0));
                     }
                     else
                     {
-                        hostName2 = hostName2.Remove(hostName2.IndexOf(":", 0));
+                        databaseHostName = databaseHostName.Remove(databaseHostName.IndexOf(":", 0));
                     }
                 }
                 if (hostName.IndexOf(":", 0) > 0)
@@ -234,7 +234,7 @@ namespace NXEnvironmentalCollectiveChange
                 sw.WriteLine("更新前EntryID：" + ((InstallInformationList)this.LvwInfoList.SelectedItem).EntryID);
                 sw.WriteLine("更新後EntryID：" + this.textBoxRegEntryID.Text);
                 sw.WriteLine("更新前HostName：" + ((InstallInformationList)this.LvwInfoList.SelectedItem).HostName);
-                sw.WriteLine("更新後HostName：" + hostName2);
+                sw.WriteLine("更新後HostName：" + databaseHostName);
                 sw.WriteLine("更新前SiteName：" + ((InstallInformationList)this.LvwInfoList.SelectedItem).SiteName);
                 sw.WriteLine("更新後SiteName：" + virtualName);
 
@@ -250,7 +250,7 @@ namespace NXEnvironmentalCollectiveChange
                     CMIniMstDL.UpdateByPrimaryKey(conn, trans, this.textBoxRegEntryID.Text, entryID);
                     CMInhMstDL.UpdateByParameters(conn, trans, this.textBoxRegEntryID.Text, entryID);
                 }
-                CMIniMstDL.UpdateByPrimaryKey(conn, trans, this.textBoxRegEntryID.Text, hostName2, virtualName);
+                CMIniMstDL.UpdateByPrimaryKey(conn, trans, this.textBoxRegEntryID.Text, databaseHostName, virtualName);
 
                 if (trans != null)
                 {
