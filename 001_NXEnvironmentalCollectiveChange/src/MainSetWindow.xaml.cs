@@ -453,7 +453,6 @@ namespace NXEnvironmentalCollectiveChange
         /// <param name="domain"></param>
         private void SetUrlToSystemConfiguration(string configurationFilePath, string domain)
         {
-            string url = string.Empty;
             var xmlDocElement = XElement.Load(configurationFilePath);
             var elementSelect = from elementservices in xmlDocElement.Elements("services")
                                 select elementservices;
@@ -562,7 +561,6 @@ namespace NXEnvironmentalCollectiveChange
             var configPath = installPath + syntheticPath + @"config\SSNXClientInformation.xml";
             if (File.Exists(configPath))
             {
-                var stInstallPath = String.Empty;
                 var xmlDocElement = XElement.Load(configPath);
                 var element = xmlDocElement.Elements("downloadlist")
                     .Select(x => x.Attribute("downloadFolder"))
@@ -585,8 +583,6 @@ namespace NXEnvironmentalCollectiveChange
 
             if (File.Exists(configPath))
             {
-                var stInstallPath = String.Empty;
-
                 var xmlDocElement = XElement.Load(configPath);
                 var element = xmlDocElement.Elements("application")
                         .Elements("add")
