@@ -24,7 +24,7 @@ namespace NXEnvironmentalCollectiveChange
         /// Fills with the data that matches the primary key.
         /// </summary>
         /// <param name="connection">Database connection.</param>
-        /// <param name="databaseFlag">Set the type of databasesflag(0:SqlServer,1:Oracle).</param>
+        /// <param name="databaseFlag">Set the type of databasesflag(0:Oracle,1:SqlServer).</param>
         /// <param name="entryID">Primary key.</param>
         /// <returns>Execution result.</returns>
         public static DataTable FillChoiceColumnsByPrimaryKey(IDbConnection connection,int databaseFlag,string entryID)
@@ -44,7 +44,7 @@ namespace NXEnvironmentalCollectiveChange
         /// Fills with all the data of the table.
         /// </summary>
         /// <param name="connection">Database connection.</param>
-        /// <param name="databaseFlag">Set the type of databasesflag(0:SqlServer,1:Oracle).</param>
+        /// <param name="databaseFlag">Set the type of databasesflag(0:Oracle,1:SqlServer).</param>
         /// <returns>Execution result.</returns>
         public static DataTable FillChoiceColumns(IDbConnection connection,int databaseFlag)
         {

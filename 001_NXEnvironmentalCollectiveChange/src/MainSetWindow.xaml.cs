@@ -780,11 +780,11 @@ namespace NXEnvironmentalCollectiveChange
                 //データベース種別を判定する
                 if (stDatabaseType.Contains("Oracle"))
                 {
-                    this.dbKind = 0;
+                    this.dbKind = (int)DatabaseManager.databaseFlg.Oracle;
                 }
                 else
                 {
-                    this.dbKind = 1;
+                    this.dbKind = (int)DatabaseManager.databaseFlg.SQLServer;
                 }
                 //データベースよりEntriyIDDの一致する行を取得する関数を呼び出す
                 this.GetInstallInformationFromDatabase();
