@@ -204,8 +204,7 @@ namespace PRIDARO.NX.Framework.Utility
 				strBld.Append(method.Name);
 
 				strBld.Append("(");
-				ParameterInfo[] paramInfos = null;
-				paramInfos = method.GetParameters();
+				ParameterInfo[] paramInfos = method.GetParameters();
 				for (int i = 0; i < paramInfos.Length; i++)
 				{
 					if (i == 0)
