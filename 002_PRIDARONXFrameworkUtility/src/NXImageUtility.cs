@@ -44,18 +44,18 @@ namespace PRIDARO.NX.Framework.Utility
 				// サムネイル用サイズを計算
 				double thumbW = originalImage.Width;
 				double thumbH = originalImage.Height;
-				double thumbRatio = thumbW / maxWidth;
-				double imgRatio = thumbH / maxHeight;
+				double widthRatio = thumbW / maxWidth;
+				double heightRatio = thumbH / maxHeight;
 				if (thumbW > maxWidth || thumbH > maxHeight)
 				{
-					if (thumbRatio > imgRatio)
+					if (widthRatio > heightRatio)
 					{
 						thumbW = maxWidth;
-						thumbH /= thumbRatio;
+						thumbH /= widthRatio;
 					}
 					else
 					{
-						thumbW /= imgRatio;
+						thumbW /= heightRatio;
 						thumbH = maxHeight;
 					}
 				}
