@@ -356,13 +356,13 @@ namespace PRIDARO.NX.Framework.Utility
 			try
 			{
 				// バイナリフォーマッタを利用し、オブジェクトをシリアライズしバイトの配列に格納する
-				using (Stream fs = new MemoryStream())
+				using (Stream ms = new MemoryStream())
 				{
 					BinaryFormatter bf = new BinaryFormatter();
-					bf.Serialize(fs, target);
-					result = new byte[fs.Length];
-					fs.Seek(0, SeekOrigin.Begin);
-					fs.Read(result, 0, (int)fs.Length);
+					bf.Serialize(ms, target);
+					result = new byte[ms.Length];
+					ms.Seek(0, SeekOrigin.Begin);
+					ms.Read(result, 0, (int)ms.Length);
 				}
 			}
 			catch (Exception e)
