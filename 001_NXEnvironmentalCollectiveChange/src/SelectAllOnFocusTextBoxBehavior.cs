@@ -30,18 +30,18 @@ namespace NXEnvironmentalCollectiveChange
         /// </summary>
         public static void SelectAllOnFocusChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (!(d is TextBox p)) return;
-            if (GetSelectAllOnFocus(p))
+            if (!(d is TextBox textBox)) return;
+            if (GetSelectAllOnFocus(textBox))
             {
-                p.GotFocus += GotFocus;
-                p.PreviewMouseLeftButtonDown += MouseDown;
-                p.PreviewMouseLeftButtonUp += MouseUp;
+                textBox.GotFocus += GotFocus;
+                textBox.PreviewMouseLeftButtonDown += MouseDown;
+                textBox.PreviewMouseLeftButtonUp += MouseUp;
             }
             else
             {
-                p.GotFocus -= GotFocus;
-                p.PreviewMouseLeftButtonDown -= MouseDown;
-                p.PreviewMouseLeftButtonUp -= MouseUp;
+                textBox.GotFocus -= GotFocus;
+                textBox.PreviewMouseLeftButtonDown -= MouseDown;
+                textBox.PreviewMouseLeftButtonUp -= MouseUp;
             }
         }
 
@@ -51,22 +51,22 @@ namespace NXEnvironmentalCollectiveChange
         /// </summary>
         private static void MouseDown(object sender, MouseEventArgs e)
         {
-            if (!(sender is TextBox d)) return;
-            d.GotFocus -= GotFocus;
+            if (!(sender is TextBox textBox)) return;
+            textBox.GotFocus -= GotFocus;
         }
         /// <summary>
         /// Restores the focus handler after the click, so later keyboard focus still selects all.
         /// </summary>
         private static void MouseUp(object sender, MouseEventArgs e)
         {
-            if (!(sender is TextBox d)) return;
-            d.GotFocus += GotFocus;
+            if (!(sender is TextBox textBox)) return;
+            textBox.GotFocus += GotFocus;
         }
 
         private static void GotFocus(object sender, RoutedEventArgs e)
         {
-            if (!(sender is TextBox d)) return;
-            d.SelectAll();
+            if (!(sender is TextBox textBox)) return;
+            textBox.SelectAll();
         }
     }
 }
