@@ -199,8 +199,7 @@ namespace PRIDARO.NX.Management.Tools.Configuration
         /// <returns>IISアプリケーションの設定セクション。</returns>
         public ServerSection GetNXServerConfiguration()
         {
-            var result = new ServerSection(GetServerConfiguration());
-            return result;
+            return new ServerSection(GetServerConfiguration());
         }
 
         /// <summary>

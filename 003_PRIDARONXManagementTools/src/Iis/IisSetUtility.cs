@@ -708,8 +708,7 @@ namespace PRIDARO.NX.Management.Tools.Iis
             bool ret = false;
             using (ServerManager mgr = new ServerManager())
             {
-                string loc = location;
-                int sslflags = Convert.ToInt32(mgr.GetApplicationHostConfiguration().GetSection(SECURITY_ACCESS, loc)[SECURITY_SSLFLAGS]);
+                int sslflags = Convert.ToInt32(mgr.GetApplicationHostConfiguration().GetSection(SECURITY_ACCESS, location)[SECURITY_SSLFLAGS]);
                 // SSL is required when the bit 8 is set, also together with client-certificate or
                 // 128-bit flags.
                 if ((sslflags & SSLFLAGS_SSL) == SSLFLAGS_SSL)
@@ -730,9 +729,8 @@ namespace PRIDARO.NX.Management.Tools.Iis
         {
             using (ServerManager mgr = new ServerManager())
             {
-                string loc = location;
                 var config = mgr.GetApplicationHostConfiguration();
-                var section = config.GetSection(SECURITY_ACCESS, loc);
+                var section = config.GetSection(SECURITY_ACCESS, location);
                 // Only the bit 8 is switched; the other SSL flag bits stay as they are.
                 int sslflags = Convert.ToInt32(section[SECURITY_SSLFLAGS]);
                 if (enableFlg)
