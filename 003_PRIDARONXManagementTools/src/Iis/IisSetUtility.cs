@@ -352,15 +352,15 @@ namespace PRIDARO.NX.Management.Tools.Iis
         /// <returns></returns>
         public static bool CheckDirectoryBrowser(string siteName, string openFolderPath)
         {
-            bool enTbl = false;
+            bool enabled = false;
             using (ServerManager mgr = new ServerManager())
             {
                 var section = mgr.GetApplicationHostConfiguration().GetSection(DEFAULT_DIRBROWSER, siteName + openFolderPath);
                 // This throws if the section's enabled value is missing.
-                enTbl = Convert.ToBoolean(section["enabled"].ToString());
+                enabled = Convert.ToBoolean(section["enabled"].ToString());
             }
 
-            return enTbl;
+            return enabled;
         }
 
         /// <summary>
@@ -686,8 +686,8 @@ namespace PRIDARO.NX.Management.Tools.Iis
                     else
                     {
                         //存在確認
-                        bool i = IisSetUtility.GetVirtualDirPathInfo(siteName, urlPath);
-                        if (i == false)
+                        bool exists = IisSetUtility.GetVirtualDirPathInfo(siteName, urlPath);
+                        if (exists == false)
                         {
                             result = "指定された " + urlList[count] + " ディレクトリが存在しません。";
                             break;
@@ -918,18 +918,18 @@ namespace PRIDARO.NX.Management.Tools.Iis
             string tmpUrl = url.Substring(url.IndexOf("/", url.IndexOf("/", 0) + 2) + 1);
 
             string[] url_split = tmpUrl.Split('/');
-            System.Collections.ArrayList array = new System.Collections.ArrayList();
+            System.Collections.ArrayList segments = new System.Collections.ArrayList();
 
             for (int i = 0; i < url_split.Length; i++)
             {
                 // Empty segments from doubled or trailing slashes are dropped.
                 if (url_split[i] != "")
                 {
-                    array.Add(url_split[i]);
+                    segments.Add(url_split[i]);
                 }
             }
 
-            return (string[])array.ToArray(typeof(string));
+            return (string[])segments.ToArray(typeof(string));
         }
     }
     public class ServiceUtility
