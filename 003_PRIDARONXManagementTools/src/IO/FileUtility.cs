@@ -328,20 +328,20 @@ namespace PRIDARO.NX.Management.Tools.IO
 				// 圧縮率
 				zip.CompressionLevel = Ionic.Zlib.CompressionLevel.BestCompression;
 				// ファイルの追加
-				foreach (string files in Directory.GetFiles(sourceDirName))
+				foreach (string filePath in Directory.GetFiles(sourceDirName))
 				{
 					// Top-level files go under baseDirName in the archive.
-					zip.AddFile(files, baseDirName);
+					zip.AddFile(filePath, baseDirName);
 				}
 
 				// フォルダを再帰的に追加
-				foreach (string dirs in Directory.GetDirectories(sourceDirName))
+				foreach (string dirPath in Directory.GetDirectories(sourceDirName))
 				{
-					string dirName = Path.GetFileName(dirs);
+					string dirName = Path.GetFileName(dirPath);
 					string dirInDirName = Path.Combine(baseDirName, dirName);
 					// Each subfolder is added whole under baseDirName\folder, keeping its
 					// structure.
-					zip.AddDirectory(dirs, dirInDirName);
+					zip.AddDirectory(dirPath, dirInDirName);
 				}
 				// Overwrites any existing file at zipFilePath.
 				zip.Save(zipFilePath);

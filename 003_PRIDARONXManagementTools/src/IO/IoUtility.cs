@@ -176,9 +176,9 @@ namespace PRIDARO.NX.Management.Tools.IO
 
                 ObjectQuery query = new ObjectQuery("Select * from Win32_NetworkAdapterConfiguration where IPEnabled=TRUE");
                 ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query);
-                foreach (ManagementObject obj in searcher.Get())
+                foreach (ManagementObject adapter in searcher.Get())
                 {
-                    retVal = obj.Properties[propertyName].Value;
+                    retVal = adapter.Properties[propertyName].Value;
                     break;
                 }
             }
@@ -322,11 +322,11 @@ namespace PRIDARO.NX.Management.Tools.IO
                 File.SetAttributes(destDirName, File.GetAttributes(sourceDirName));
             }
 
-            foreach (string filesName in Directory.GetFiles(sourceDirName))
+            foreach (string filePath in Directory.GetFiles(sourceDirName))
             {
                     File.Copy(
-                       filesName,
-                       Path.Combine(destDirName, Path.GetFileName(filesName)),
+                       filePath,
+                       Path.Combine(destDirName, Path.GetFileName(filePath)),
                        true);
             }
 
