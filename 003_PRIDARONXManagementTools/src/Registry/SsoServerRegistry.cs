@@ -127,11 +127,11 @@ namespace PRIDARO.NX.Management.Tools.Registry
 			// All five values are written as strings even where the constant names suggest DWORD;
 			// GetRegistry casts them back to string, so changing the stored type would break
 			// reading.
-			installKey.SetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_SZ_SERVER_URL, serverUrl);
-			installKey.SetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_DWORD_VIRTUAL_NAME, virtualName);
-			installKey.SetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_DWORD_SITE_ENTRY_NAME, siteEntryName);
-			installKey.SetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_DWORD_ENTRY_ID, entryID);
-			installKey.SetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_DWORD_QUALEVEX_NX_VER, qualevexNXVer);
+			installKey.SetValue(REG_SZ_SERVER_URL, serverUrl);
+			installKey.SetValue(REG_DWORD_VIRTUAL_NAME, virtualName);
+			installKey.SetValue(REG_DWORD_SITE_ENTRY_NAME, siteEntryName);
+			installKey.SetValue(REG_DWORD_ENTRY_ID, entryID);
+			installKey.SetValue(REG_DWORD_QUALEVEX_NX_VER, qualevexNXVer);
 			//RegistryKey.Flushメソッドは、対象のレジストリキーに対して行われた変更を、その変更を開始したプロセスからの操作によって、即時ディスク (レジストリ) に書き込む
 			//Closeメソッドに比べて、親キーや子キーのFlushメソッドが呼び出されることはないため、flushメソッドの実行速度が高速化することが期待される
 			installKey.Flush();
@@ -145,31 +145,31 @@ namespace PRIDARO.NX.Management.Tools.Registry
 		{
 			// A missing value leaves the field unchanged; a value that is not a string makes the
 			// cast throw.
-			object objServerUrl = installKey.GetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_SZ_SERVER_URL);
+			object objServerUrl = installKey.GetValue(REG_SZ_SERVER_URL);
 			if (objServerUrl != null)
 			{
 				serverUrl = (string)objServerUrl;
 			}
 
-			object objVirtualName = installKey.GetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_DWORD_VIRTUAL_NAME);
+			object objVirtualName = installKey.GetValue(REG_DWORD_VIRTUAL_NAME);
 			if (objVirtualName != null)
 			{
 				virtualName = (string)objVirtualName;
 			}
 
-			object objSiteEntryName = installKey.GetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_DWORD_SITE_ENTRY_NAME);
+			object objSiteEntryName = installKey.GetValue(REG_DWORD_SITE_ENTRY_NAME);
 			if (objSiteEntryName != null)
 			{
 				siteEntryName = (string)objSiteEntryName;
 			}
 
-			object objEntryID = installKey.GetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_DWORD_ENTRY_ID);
+			object objEntryID = installKey.GetValue(REG_DWORD_ENTRY_ID);
 			if (objEntryID != null)
 			{
 				entryID = (string)objEntryID;
 			}
 
-			object objQualevexNXVer = installKey.GetValue(PRIDARO.NX.Management.Tools.Registry.SsoServerRegistry.REG_DWORD_QUALEVEX_NX_VER);
+			object objQualevexNXVer = installKey.GetValue(REG_DWORD_QUALEVEX_NX_VER);
 			if (objQualevexNXVer != null)
 			{
 				qualevexNXVer = (string)objQualevexNXVer;
