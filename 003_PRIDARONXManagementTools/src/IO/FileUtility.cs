@@ -276,13 +276,12 @@ namespace PRIDARO.NX.Management.Tools.IO
 			}
 
 			// 出力先のディレクトリ名を生成
-			string tempDir = "";
 			// tempInfo.FullName is absolute, so Path.Combine below drops the cab's folder; the
 			// result is temp\subDir\cabName, e.g. C:\x\a.cab with subDir s gives <temp>\s\a.
 			string removTempDir = Path.Combine(tempInfo.FullName, subDir);
 			string removeCabFileDir = Path.GetDirectoryName(cabFilePath);
 			string removeCabFileName = Path.GetFileNameWithoutExtension(cabFilePath);
-			tempDir = Path.Combine(Path.Combine(removeCabFileDir, removTempDir), removeCabFileName);
+			string tempDir = Path.Combine(Path.Combine(removeCabFileDir, removTempDir), removeCabFileName);
 			// 一時ディレクトリを生成
 			Directory.CreateDirectory(tempDir);
 			// cabファイルをディレクトリに解凍
