@@ -952,7 +952,7 @@ namespace PRIDARO.NX.Management.Tools.Iis
 
             try
             {
-                ServiceController sc = GetServiceController(name);
+                GetServiceController(name);
             }
             catch
             {
