@@ -669,7 +669,7 @@ namespace NXEnvironmentalCollectiveChange
         }
 
         /// <summary>
-        /// データベースの種別と接続文字列を取得する
+        /// データベースの種別とサーバー名を取得する
         /// </summary>
         /// <param name="configurationFilePath"></param>
         /// <param name="databaseType"></param>
